@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Blocks everything outside its box: Collides is true unless the bounds or point lie inside.
+/// </summary>
+public class InvertedPrimitiveCollider : PrimitiveCollider
+{
+    public InvertedPrimitiveCollider(IColliderOwner owner, Vector2 position, Rect localBounds, CollisionLayer layer, CollisionLayer layerMask = default(CollisionLayer))
+        : base(owner, position, localBounds, layer, layerMask, CollisionDirection.All)
+    {
+    }
+
+    public override float CollisionDisplacement(Rect bounds, Vector2 direction)
+    {
+        Vector3 zero = Vector3.zero;
+        Vector2 lhs = bounds.min - Bounds.min;
+        Vector2 rhs = bounds.max - Bounds.max;
+        zero.x = Mathf.Min(lhs.x, 0f) + Mathf.Max(rhs.x, 0f);
+        zero.y = Mathf.Min(lhs.y, 0f) + Mathf.Max(rhs.y, 0f);
+        // Returns the squared outside distance and ignores direction. Being 0.3 out on x and 0.4
+        // out on y gives 0.25.
+        return Vector3.Dot(zero, zero);
+    }
+
+    public override bool Collides(Rect bounds)
+    {
+        return !Bounds.Contains(bounds);
+    }
+
+    public override bool Collides(Vector2 point)
+    {
+        return !Bounds.HitTest(point);
+    }
+}
