@@ -1,0 +1,77 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// An item of the toolbar, laid out by it and slid by its HideLerp. A tap on it while Active toggles
+/// its selection in the toolbar (deselecting falls back to the toolbar's default item).
+/// </summary>
+public class GuiItem : MasterBehaviour
+{
+	public HideLerp HideLerp;
+	public bool WantsToBeDefualt;
+	public Mesh ActiveMarkerMesh;
+
+	protected GuiToolbar toolbar;
+	bool selected;
+	bool active = true;
+	GuiTap tap;
+
+	public virtual bool Selected {
+		get { return selected; }
+		set { selected = value; }
+	}
+
+	public bool Active {
+		get { return active; }
+		set { active = value; }
+	}
+
+	public Bounds Bounds {
+		get { return RecursiveAdditions.TotalBounds(gameObject); }
+	}
+
+	public Vector3 LocalPosition {
+		get { return transform.localPosition; }
+		set { transform.localPosition = value; }
+	}
+
+	public GuiToolbar Toolbar {
+		get { return toolbar; }
+		set { toolbar = value; }
+	}
+
+	public override void Init()
+	{
+		InitSubComponent(ref HideLerp);
+	}
+
+	public override void Setup()
+	{
+		tap = new GuiTap(gameObject);
+	}
+
+	public override void Tick()
+	{
+		if (tap.PullTap() && active) {
+			toolbar.ToggleItemSelected(this);
+		}
+	}
+
+	/// <summary>
+	/// Closes what the item opened, then calls completion; a plain item has nothing to close.
+	/// </summary>
+	public virtual void CloseWithCompletion(Action completion)
+	{
+		completion();
+	}
+
+	public virtual CompoundType GetCompoundType()
+	{
+		return CompoundType.None;
+	}
+
+	public virtual JObjectType GetObjectType()
+	{
+		return JObjectType.None;
+	}
+}

@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine: Debug (logs to standard error, lines recorded), JsonUtility (over
+// System.Text.Json, public fields), Application, LayerMask, attributes, BoxCollider2D and the
+// EventSystems namespace. Written from the callers.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		/// <summary>Stand-in record: this frame's Debug.DrawLine calls.</summary>
+		public static List<(Vector3 start, Vector3 end, Color color)> Lines { get; } = new List<(Vector3, Vector3, Color)>();
+		public static void Log(object message) => Console.Error.WriteLine(message);
+		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
+		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) => Lines.Add((start, end, color));
+	}
+
+	public static class JsonUtility
+	{
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+		/// <summary>Reads the public fields (and properties) named in the JSON.</summary>
+		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
+	}
+
+	public static class Application
+	{
+		public static bool isEditor => false;
+	}
+
+	public struct LayerMask
+	{
+		/// <summary>Unity's built-in layers; -1 for any other name.</summary>
+		public static int NameToLayer(string layerName) => layerName switch
+		{
+			"Default" => 0, "TransparentFX" => 1, "Ignore Raycast" => 2, "Water" => 4, "UI" => 5, _ => -1
+		};
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute { }
+
+	public class BoxCollider2D : Component
+	{
+		public Vector2 offset { get; set; }
+		public Vector2 size { get; set; } = Vector2.one;
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	/// <summary>Stand-in: only the namespace is used (JObjectInput.cs), so it holds one empty type.</summary>
+	internal static class EventSystemsNamespace { }
+}
