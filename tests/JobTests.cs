@@ -1,0 +1,229 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>One short test a job, through the started program, for the jobs no area test covers.</summary>
+public class JobTests
+{
+	static void Touch(Camera camera, Vector3 world, TouchPhase phase)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = camera.WorldToScreenPoint(world), phase = phase });
+		PlayerLoop.RunFrame();
+	}
+
+	static JObject Place(JObjectType type, int x, int y)
+	{
+		JObject obj = new JObject(Jellies.JObjects.BlueprintForType(type));
+		obj.SetGridPosition(new Vector2i(x, y));
+		obj.Blueprint = obj.Blueprint;
+		Jellies.CurrentWorld.CurrentRealm.AddObject(obj, false, false, false);
+		return obj;
+	}
+
+	[Fact]
+	public void LoadingSwitchesToGameInsideTheHiddenWindowAndKeepsTheLoader()
+	{
+		PlayerLoop.Reset();
+		Scenes.Register();
+		SceneManager.LoadScene("Loading");
+		PlayerLoop.RunFrame();
+		LoadingAnimation animation = Object.FindObjectsOfType<LoadingAnimation>()[0];
+		Material first = animation.GetComponent<Renderer>().material;
+		Assert.Contains(first, animation.Materials);
+		FadeQuad fade = FadeQuad.Instance;
+
+		bool hiddenBefore = false;
+		while (SceneManager.ActiveSceneName == "Loading" && Time.frameCount < 600) {
+			hiddenBefore = animation.IsHidden();
+			PlayerLoop.RunFrame();
+			if (fade != null) {
+				Assert.True(fade.quad.material.color.a < 1f);
+			}
+		}
+		Assert.Equal("Game", SceneManager.ActiveSceneName);
+		Assert.True(hiddenBefore);
+		Assert.True(animation == null);
+		Assert.NotNull(Loader.Instance.touchInputSystem);
+	}
+
+	[Fact]
+	public void DraggingTheScrollBallPansTheCameraAndSpinsTheBall()
+	{
+		GameFixture.StartGame();
+		GuiScrollBall ball = Jellies.GuiManager.Toolbar.ScrollBall;
+		Camera gui = Jellies.GuiManager.Camera;
+		Transform camera = SingleMasterBehaviour<GameCamera>.Instance.Camera.transform;
+		Vector3 cameraStart = camera.position;
+		Vector3 start = ball.transform.position;
+		Touch(gui, start, TouchPhase.Began);
+		for (int i = 1; i <= 20; i++) {
+			Touch(gui, start + new Vector3(0f, 0.1f * i, 0f), TouchPhase.Moved);
+		}
+		Touch(gui, start + new Vector3(0f, 2f, 0f), TouchPhase.Ended);
+		Input.SetTouches();
+		PlayerLoop.RunFrames(20);
+
+		Assert.True(camera.position.y > cameraStart.y + 1f);
+		Assert.NotEqual(Quaternion.identity.eulerAngles, ball.ballTransform.rotation.eulerAngles);
+		Assert.Contains("MoveScrollBall", AudioSource.Played);
+		Assert.Contains("BrakeScrollBall", AudioSource.Played);
+	}
+
+	[Fact]
+	public void JellyDraggedFromTheInventoryLandsAtItsGridCell()
+	{
+		GameFixture.StartGame();
+		Camera gui = Jellies.GuiManager.Camera;
+		GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
+		Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Began);
+		Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Ended);
+		Input.SetTouches();
+		PlayerLoop.RunFrames(90);
+
+		InventoryJellyItem item = toolbar.Inventory.GetComponentsInChildren<InventoryJellyItem>()[0];
+		Vector3 from = item.transform.position;
+		Vector3 to = new Vector3(-3f, 0f, 0f);
+		Touch(gui, from, TouchPhase.Began);
+		for (int i = 1; i <= 10; i++) {
+			Touch(gui, Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
+		}
+		PlayerLoop.RunFrames(10);
+		Touch(gui, to, TouchPhase.Ended);
+		Input.SetTouches();
+		PlayerLoop.RunFrames(30);
+
+		Matrix filled = Matrix.Of(Jellies.CurrentWorld.CurrentRealm.Section.Matrix);
+		Assert.Single(filled.Cells);
+		Vector2 game = SingleMasterBehaviour<GameCamera>.Instance.PositionFromGuiCamera(to);
+		Assert.InRange(Vector2.Distance(filled.Cells[0] + new Vector2(0.5f, 0.5f), game), 0f, 1.5f);
+		Assert.Equal(item.GetCompoundType(), Jellies.JellyManager.JellyAtPosition(filled.Cells[0]).CompoundType);
+	}
+
+	class Matrix
+	{
+		public Vector2[] Cells;
+		public static Matrix Of(JellyMatrix matrix)
+		{
+			return new Matrix { Cells = Enumerable.Range(0, matrix.Size.X * matrix.Size.Y).Where(i => !matrix.IsEmpty(i)).Select(i => new Vector2(i % matrix.Size.X, i / matrix.Size.X)).ToArray() };
+		}
+	}
+
+	[Fact]
+	public void CharacterLandingOnTheBedBouncesIt()
+	{
+		GameFixture.StartGame();
+		JObject bed = Place(JObjectType.Bed, 10, 10);
+		BedObject view = (BedObject)bed.CurrentView;
+		float restY = view.BounceObject.localPosition.y;
+		JCharacterController character = new JCharacterController(Jellies.CurrentWorld.CurrentRealm, new Vector2(10.5f, 11.5f));
+		((PrimitiveCollider)character.Collider).Velocity = new Vector2(0f, -3f);
+
+		float lowest = restY;
+		for (int i = 0; i < 40; i++) {
+			PlayerLoop.RunFrame();
+			lowest = Mathf.Min(lowest, view.BounceObject.localPosition.y);
+			if (character.LastCollision != null) {
+				// Landed: it stops there.
+				((PrimitiveCollider)character.Collider).Velocity = Vector2.zero;
+			}
+		}
+		Assert.Same(bed, character.LastCollision);
+		Assert.True(lowest < restY - 0.1f);
+	}
+
+	[Fact]
+	public void TappedCoffeePotRattlesItsLidAndSteams()
+	{
+		GameFixture.StartGame();
+		CoffeePotObject pot = (CoffeePotObject)Place(JObjectType.CoffeePot, 12, 10).CurrentView;
+		Camera camera = SingleMasterBehaviour<GameCamera>.Instance.Camera;
+		Touch(camera, pot.rootObject.Center, TouchPhase.Began);
+		Touch(camera, pot.rootObject.Center, TouchPhase.Ended);
+		Input.SetTouches();
+		PlayerLoop.RunFrames(20);
+		Assert.True(pot.TriggerParticles.isPlaying);
+		Assert.NotEqual(0f, pot.Lid.localRotation.eulerAngles.z);
+
+		PlayerLoop.RunFrames(120);
+		float z = pot.Lid.localRotation.eulerAngles.z;
+		Assert.True(z < 0.01f || z > 359.99f);
+	}
+
+	[Fact]
+	public void MagicTriggersOnlyObjectsThatTakeItWithTheMagicEffect()
+	{
+		GameFixture.StartGame();
+		JObject bomb = Place(JObjectType.Bomb, 10, 10);
+		JObject bed = Place(JObjectType.Bed, 20, 10);
+		bed.MagicTrigger();
+		Assert.Null(Jellies.Particles.MagicJelly);
+		bomb.MagicTrigger();
+		Assert.True(Jellies.Particles.MagicJelly.System.isPlaying);
+		Assert.True(bomb.CurrentView.Locked);
+		PlayerLoop.RunFrames(50);
+		Assert.Null(bomb.CurrentView);
+		Assert.NotNull(bed.CurrentView);
+	}
+
+	[Fact]
+	public void MovingObjectRoundTripsAtVersionFour()
+	{
+		GameFixture.StartGame();
+		JObject platform = Place(JObjectType.MovingObject, 7, 3);
+		platform.State.ToggleOn = true;
+		platform.MovingObjectState.Timeslot = 2;
+		platform.MovingObjectState.MovementGridPosition = 9;
+		MemoryStream stream = new MemoryStream();
+		platform.Write(new BinaryWriter(stream));
+		stream.Position = 0;
+
+		JObject loaded = new JObject();
+		loaded.Read(new BinaryReader(stream));
+		Assert.Equal(stream.Length, stream.Position);
+		Assert.Equal(new Vector2i(7, 3), loaded.GridPosition);
+		Assert.True(loaded.State.ToggleOn);
+		Assert.Equal(2, loaded.MovingObjectState.Timeslot);
+		Assert.Equal(9, loaded.MovingObjectState.MovementGridPosition);
+		Assert.NotNull(loaded.GetMovingPlatform());
+	}
+
+	[Fact]
+	public void ViewportAnchorPlacesAtTheAnchorPixelSnappedAndTakesTheOffsetBack()
+	{
+		PlayerLoop.Reset();
+		Camera camera = new GameObject("Camera").AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 5f;
+		camera.transform.position = new Vector3(0f, 0f, -10f);
+		GameObject anchored = new GameObject("Anchored");
+		anchored.SetActive(false);
+		ViewportAnchor anchor = anchored.AddComponent<ViewportAnchor>();
+		anchor.ViewportCamera = camera;
+		anchor.XAnchor = 2;
+		anchor.Anchor = new Vector2(-1.003f, 1.004f);
+		anchor.PixelCorrect = true;
+		anchored.SetActive(true);
+
+		Vector3 screen = camera.WorldToScreenPoint(anchored.transform.position);
+		Assert.Equal(1280f - 73f, screen.x, 2);
+		Assert.Equal(72f, screen.y, 2);
+
+		anchored.transform.position = new Vector3(0f, 0f, 0f);
+		anchor.UpdateAnchor();
+		Assert.Equal(-1280f / 720f * 5f, anchor.Anchor.x, 3);
+		Assert.Equal(5f, anchor.Anchor.y, 3);
+	}
+
+	[Fact]
+	public void PositionerIsFilledFromItsSubComponent()
+	{
+		PlayerLoop.Reset();
+		new GameObject("Loader", typeof(Loader), typeof(TouchInputSystem), typeof(SimplyAudio));
+		Positioner positioner = new GameObject("Positioner", typeof(Positioner), typeof(GuiPositioner)).GetComponent<Positioner>();
+		PlayerLoop.RunFrame();
+		Assert.Same(positioner.GetComponent<GuiPositioner>(), positioner.positioner);
+		Assert.Same(positioner, positioner.positioner.master);
+	}
+}
