@@ -7,21 +7,6 @@ using Xunit;
 /// <summary>One short test a job, through the started program, for the jobs no area test covers.</summary>
 public class JobTests
 {
-	static void Touch(Camera camera, Vector3 world, TouchPhase phase)
-	{
-		Input.SetTouches(new Touch { fingerId = 0, position = camera.WorldToScreenPoint(world), phase = phase });
-		PlayerLoop.RunFrame();
-	}
-
-	static JObject Place(JObjectType type, int x, int y)
-	{
-		JObject obj = new JObject(Jellies.JObjects.BlueprintForType(type));
-		obj.SetGridPosition(new Vector2i(x, y));
-		obj.Blueprint = obj.Blueprint;
-		Jellies.CurrentWorld.CurrentRealm.AddObject(obj, false, false, false);
-		return obj;
-	}
-
 	[Fact]
 	public void LoadingSwitchesToGameInsideTheHiddenWindowAndKeepsTheLoader()
 	{
@@ -57,11 +42,11 @@ public class JobTests
 		Transform camera = SingleMasterBehaviour<GameCamera>.Instance.Camera.transform;
 		Vector3 cameraStart = camera.position;
 		Vector3 start = ball.transform.position;
-		Touch(gui, start, TouchPhase.Began);
+		ObjectTests.Touch(gui, start, TouchPhase.Began);
 		for (int i = 1; i <= 20; i++) {
-			Touch(gui, start + new Vector3(0f, 0.1f * i, 0f), TouchPhase.Moved);
+			ObjectTests.Touch(gui, start + new Vector3(0f, 0.1f * i, 0f), TouchPhase.Moved);
 		}
-		Touch(gui, start + new Vector3(0f, 2f, 0f), TouchPhase.Ended);
+		ObjectTests.Touch(gui, start + new Vector3(0f, 2f, 0f), TouchPhase.Ended);
 		Input.SetTouches();
 		PlayerLoop.RunFrames(20);
 
@@ -77,20 +62,20 @@ public class JobTests
 		GameFixture.StartGame();
 		Camera gui = Jellies.GuiManager.Camera;
 		GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
-		Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Began);
-		Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Ended);
+		ObjectTests.Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Began);
+		ObjectTests.Touch(gui, toolbar.InventoryToggle.transform.position, TouchPhase.Ended);
 		Input.SetTouches();
 		PlayerLoop.RunFrames(90);
 
 		InventoryJellyItem item = toolbar.Inventory.GetComponentsInChildren<InventoryJellyItem>()[0];
 		Vector3 from = item.transform.position;
 		Vector3 to = new Vector3(-3f, 0f, 0f);
-		Touch(gui, from, TouchPhase.Began);
+		ObjectTests.Touch(gui, from, TouchPhase.Began);
 		for (int i = 1; i <= 10; i++) {
-			Touch(gui, Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
+			ObjectTests.Touch(gui, Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
 		}
 		PlayerLoop.RunFrames(10);
-		Touch(gui, to, TouchPhase.Ended);
+		ObjectTests.Touch(gui, to, TouchPhase.Ended);
 		Input.SetTouches();
 		PlayerLoop.RunFrames(30);
 
@@ -114,7 +99,7 @@ public class JobTests
 	public void CharacterLandingOnTheBedBouncesIt()
 	{
 		GameFixture.StartGame();
-		JObject bed = Place(JObjectType.Bed, 10, 10);
+		JObject bed = ObjectTests.Place(JObjectType.Bed, 10, 10);
 		BedObject view = (BedObject)bed.CurrentView;
 		float restY = view.BounceObject.localPosition.y;
 		JCharacterController character = new JCharacterController(Jellies.CurrentWorld.CurrentRealm, new Vector2(10.5f, 11.5f));
@@ -137,10 +122,10 @@ public class JobTests
 	public void TappedCoffeePotRattlesItsLidAndSteams()
 	{
 		GameFixture.StartGame();
-		CoffeePotObject pot = (CoffeePotObject)Place(JObjectType.CoffeePot, 12, 10).CurrentView;
+		CoffeePotObject pot = (CoffeePotObject)ObjectTests.Place(JObjectType.CoffeePot, 12, 10).CurrentView;
 		Camera camera = SingleMasterBehaviour<GameCamera>.Instance.Camera;
-		Touch(camera, pot.rootObject.Center, TouchPhase.Began);
-		Touch(camera, pot.rootObject.Center, TouchPhase.Ended);
+		ObjectTests.Touch(camera, pot.rootObject.Center, TouchPhase.Began);
+		ObjectTests.Touch(camera, pot.rootObject.Center, TouchPhase.Ended);
 		Input.SetTouches();
 		PlayerLoop.RunFrames(20);
 		Assert.True(pot.TriggerParticles.isPlaying);
@@ -155,8 +140,8 @@ public class JobTests
 	public void MagicTriggersOnlyObjectsThatTakeItWithTheMagicEffect()
 	{
 		GameFixture.StartGame();
-		JObject bomb = Place(JObjectType.Bomb, 10, 10);
-		JObject bed = Place(JObjectType.Bed, 20, 10);
+		JObject bomb = ObjectTests.Place(JObjectType.Bomb, 10, 10);
+		JObject bed = ObjectTests.Place(JObjectType.Bed, 20, 10);
 		bed.MagicTrigger();
 		Assert.Null(Jellies.Particles.MagicJelly);
 		bomb.MagicTrigger();
@@ -171,7 +156,7 @@ public class JobTests
 	public void MovingObjectRoundTripsAtVersionFour()
 	{
 		GameFixture.StartGame();
-		JObject platform = Place(JObjectType.MovingObject, 7, 3);
+		JObject platform = ObjectTests.Place(JObjectType.MovingObject, 7, 3);
 		platform.State.ToggleOn = true;
 		platform.MovingObjectState.Timeslot = 2;
 		platform.MovingObjectState.MovementGridPosition = 9;

@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 public class ObjectTests
 {
-	static JObject Place(JObjectType type, int x, int y)
+	internal static JObject Place(JObjectType type, int x, int y)
 	{
 		JObject obj = new JObject(Jellies.JObjects.BlueprintForType(type));
 		obj.SetGridPosition(new Vector2i(x, y));
@@ -23,7 +23,7 @@ public class ObjectTests
 		PlayerLoop.RunFrame();
 	}
 
-	static void Touch(Camera camera, Vector3 world, TouchPhase phase)
+	internal static void Touch(Camera camera, Vector3 world, TouchPhase phase)
 	{
 		Touch(camera.WorldToScreenPoint(world), phase);
 	}
