@@ -11,20 +11,11 @@ public class GuiItem : MasterBehaviour
 	public bool WantsToBeDefualt;
 	public Mesh ActiveMarkerMesh;
 
-	protected GuiToolbar toolbar;
-	bool selected;
-	bool active = true;
 	GuiTap tap;
 
-	public virtual bool Selected {
-		get { return selected; }
-		set { selected = value; }
-	}
+	public virtual bool Selected { get; set; }
 
-	public bool Active {
-		get { return active; }
-		set { active = value; }
-	}
+	public bool Active { get; set; } = true;
 
 	public Bounds Bounds {
 		get { return RecursiveAdditions.TotalBounds(gameObject); }
@@ -35,10 +26,7 @@ public class GuiItem : MasterBehaviour
 		set { transform.localPosition = value; }
 	}
 
-	public GuiToolbar Toolbar {
-		get { return toolbar; }
-		set { toolbar = value; }
-	}
+	public GuiToolbar Toolbar { get; set; }
 
 	public override void Init()
 	{
@@ -52,8 +40,8 @@ public class GuiItem : MasterBehaviour
 
 	public override void Tick()
 	{
-		if (tap.PullTap() && active) {
-			toolbar.ToggleItemSelected(this);
+		if (tap.PullTap() && Active) {
+			Toolbar.ToggleItemSelected(this);
 		}
 	}
 

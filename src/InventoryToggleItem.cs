@@ -11,7 +11,7 @@ public class InventoryToggleItem : GuiItem
 	public override bool Selected {
 		set {
 			base.Selected = value;
-			toolbar.Inventory.SetActive(value);
+			Toolbar.Inventory.SetActive(value);
 		}
 	}
 
@@ -20,14 +20,14 @@ public class InventoryToggleItem : GuiItem
 	/// </summary>
 	public override void CloseWithCompletion(Action completion)
 	{
-		toolbar.Inventory.SetActive(false);
+		Toolbar.Inventory.SetActive(false);
 		closeCompletion = completion;
 	}
 
 	public override void Tick()
 	{
 		base.Tick();
-		if (closeCompletion != null && toolbar.Inventory.hidden) {
+		if (closeCompletion != null && Toolbar.Inventory.hidden) {
 			Action completion = closeCompletion;
 			closeCompletion = null;
 			completion();
@@ -36,11 +36,11 @@ public class InventoryToggleItem : GuiItem
 
 	public override CompoundType GetCompoundType()
 	{
-		return toolbar.Inventory.GetCompoundType();
+		return Toolbar.Inventory.GetCompoundType();
 	}
 
 	public override JObjectType GetObjectType()
 	{
-		return toolbar.Inventory.GetObjectType();
+		return Toolbar.Inventory.GetObjectType();
 	}
 }

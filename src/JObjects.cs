@@ -39,13 +39,13 @@ public class JObjects
 
 		BombObject bomb = Add<BombObject>(JObjectType.Bomb, 1f, 1f);
 		bomb.TriggerOnTap = bomb.TriggerOnMagic = true;
-		bomb.TriggerSound = Effect("BombExplodes");
+		bomb.TriggerSound = Scenes.Effect("BombExplodes");
 		bomb.fuse = NewParticles(bomb.transform, "Fuse", false);
 		bomb.fuseSound = new SALoop { Clip = Scenes.SilentClip("BombFuse") };
 
 		ClockObject clock = Add<ClockObject>(JObjectType.Clock, 1f, 1f);
 		clock.TriggerOnTap = clock.TriggerOnMagic = true;
-		clock.TriggerSound = Effect("ClockTicks");
+		clock.TriggerSound = Scenes.Effect("ClockTicks");
 		clock.Clock = Child(clock.transform, "Clock", new Vector3(0f, 0.5f, 0f));
 		clock.HoursArm = Child(clock.Clock, "HoursArm", Vector3.zero);
 		clock.MinutesArm = Child(clock.Clock, "MinutesArm", Vector3.zero);
@@ -53,7 +53,7 @@ public class JObjects
 		// Toggles on tap; its looping steam follows the toggle.
 		CoffeePotObject pot = Add<CoffeePotObject>(JObjectType.CoffeePot, 1f, 1f);
 		pot.TriggerOnTap = pot.TriggerOnMagic = pot.Toggle = true;
-		pot.TriggerSound = Effect("CoffeePot");
+		pot.TriggerSound = Scenes.Effect("CoffeePot");
 		pot.TriggerParticles = NewParticles(pot.transform, "Steam", true);
 		pot.TriggerAnimator = pot.gameObject.AddComponent<Animator>();
 		pot.TriggerCondition = "Pour";
@@ -111,10 +111,5 @@ public class JObjects
 		ParticleSystem particles = Child(parent, name, new Vector3(0f, 1f, 0f)).gameObject.AddComponent<ParticleSystem>();
 		particles.loop = loop;
 		return particles;
-	}
-
-	static SAEffect Effect(string name)
-	{
-		return new SAEffect { Clip = Scenes.SilentClip(name) };
 	}
 }

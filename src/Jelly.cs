@@ -10,9 +10,6 @@ public class Jelly
 	public static readonly int[] NeighbourX = { 0, 1, 1, 1, 0, -1, -1, -1 };
 	public static readonly int[] NeighbourY = { 1, 1, 0, -1, -1, -1, 0, 1 };
 
-	static TopgrowthBlueprint grass;
-	static JellyMeshLib grassLib;
-
 	public readonly long Data;
 
 	public Jelly(long data)
@@ -52,19 +49,12 @@ public class Jelly
 
 	/// <summary>
 	/// Grass (first filled slot) grows its decoration while nothing of its type is above it;
-	/// other types grow none. One blueprint per mesh library, so the mesh compares it by
-	/// reference.
+	/// other types grow none.
 	/// </summary>
 	public static TopgrowthBlueprint GetValidTopGrowth(int connection, CompoundType type)
 	{
 		if ((connection & UpBit) != 0 || GetFirstRenderType(type) != JellyRenderType.GRASS)
 			return null;
-		JellyMeshLib lib = Jellies.Meshes.JellyMeshLib;
-		if (grassLib != lib)
-		{
-			grassLib = lib;
-			grass = new TopgrowthBlueprint { mesh = lib.GetTopgrowthMesh() };
-		}
-		return grass;
+		return Jellies.Meshes.JellyMeshLib.GrassTopgrowth;
 	}
 }

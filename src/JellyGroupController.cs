@@ -99,8 +99,7 @@ public class JellyGroupController : IColliderOwner
 	/// </summary>
 	public void AddSingleEye()
 	{
-		eye = new GameObject("Eye", typeof(MeshFilter), typeof(MeshRenderer));
-		eye.GetComponent<MeshFilter>().sharedMesh = Jellies.Meshes.JellyMeshLib.GetTopgrowthMesh();
+		eye = Scenes.Quad("Eye", null, Vector3.zero, Vector2.one);
 		eye.SetActive(active);
 		PlaceEye();
 	}
@@ -123,7 +122,7 @@ public class JellyGroupController : IColliderOwner
 				return;
 			}
 			GuiManager gui = Jellies.GuiManager;
-			inGameCamera = !gui.IsPositionInGui(gui.Camera.ScreenToWorldPoint(pan.PullRawPanPositions()));
+			inGameCamera = !gui.IsPositionInGui(gui.ScreenToGui(pan.PullRawPanPositions()));
 			Vector2 game = pan.PullPanPositions() + (Vector2)panOffset;
 			collider.Position = inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game);
 		}

@@ -34,12 +34,10 @@ public class JellyMeshLib
 	}
 
 	/// <summary>
-	/// Placeholder quad for a topgrowth decoration above one cell: centred on x, growing up from y 0.
+	/// Grass's decoration (Jelly.GetValidTopGrowth): one per library, so the mesh compares it by
+	/// reference. Placeholder quad above one cell: centred on x, growing up from y 0.
 	/// </summary>
-	public Mesh GetTopgrowthMesh()
-	{
-		return Quad(-0.5f, 0f, 0.5f, 0.25f);
-	}
+	public readonly TopgrowthBlueprint GrassTopgrowth = new TopgrowthBlueprint { mesh = Quad(-0.5f, 0f, 0.5f, 0.25f) };
 
 	public MeshHolderPool GetMeshPoolByConnectionIndex(int index)
 	{

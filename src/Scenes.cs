@@ -68,7 +68,8 @@ public static partial class Scenes
 		return camera;
 	}
 
-	static SAEffect Effect(string name)
+	/// <summary>An effect with a silent placeholder clip.</summary>
+	public static SAEffect Effect(string name)
 	{
 		return new SAEffect { Clip = SilentClip(name) };
 	}
@@ -87,10 +88,7 @@ public static partial class Scenes
 	public static GameObject Quad(string name, Transform parent, Vector3 localPosition, Vector2 size)
 	{
 		if(quadMesh == null) {
-			quadMesh = new Mesh();
-			quadMesh.vertices = new Vector3[] { new Vector3(-0.5f, -0.5f), new Vector3(0.5f, -0.5f), new Vector3(-0.5f, 0.5f), new Vector3(0.5f, 0.5f) };
-			quadMesh.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
-			quadMesh.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
+			quadMesh = JellyMeshLib.Quad(-0.5f, -0.5f, 0.5f, 0.5f);
 		}
 		GameObject quad = new GameObject(name, typeof(MeshFilter), typeof(MeshRenderer));
 		quad.GetComponent<MeshFilter>().sharedMesh = quadMesh;
