@@ -25,7 +25,7 @@ int DecompressBuffer(const char *input, int input_length, char *output, int outp
 int WriteFile(const char *fileName, const char *data, int length)
 {
 	int bound = LZ4_compressBound(length);
-	char *block = malloc(bound > 0 ? bound : 1);
+	char *block = malloc(bound);
 	int size = block ? LZ4_compress_default(data, block, length, bound) : 0;
 	FILE *f = size > 0 ? fopen(fileName, "wb") : NULL;
 	int result = -1;

@@ -14,18 +14,14 @@ namespace UnityEngine
 	/// <summary>Keys in time order; Evaluate interpolates linearly between them and clamps outside.</summary>
 	public class AnimationCurve
 	{
-		public Keyframe[] keys { get; set; }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		/// <summary>Two keys, as Linear (this stand-in has no tangents).</summary>
+		readonly Keyframe[] k;
+		public AnimationCurve(params Keyframe[] keys) { k = keys; }
+		/// <summary>Two keys, linear between them (this stand-in has no tangents).</summary>
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			Linear(timeStart, valueStart, timeEnd, valueEnd);
+			new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
 		public float Evaluate(float time)
 		{
-			Keyframe[] k = keys;
-			if (k.Length == 0) return 0;
 			if (time <= k[0].time) return k[0].value;
 			for (int i = 1; i < k.Length; i++)
 				if (time < k[i].time)
@@ -42,13 +38,12 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		List<AnimationEvent> list = new List<AnimationEvent>();
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 		public float length { get; set; }
-		public void AddEvent(AnimationEvent evt) => list.Add(evt);
-		public AnimationEvent[] events => list.ToArray();
+		public void AddEvent(AnimationEvent evt) => events.Add(evt);
 	}
 
-	public class Animator : Behaviour
+	public class Animator : Component
 	{
 		float time;
 		/// <summary>Stand-in: the looping clip it plays; its events call methods by name on the object.</summary>
@@ -58,18 +53,17 @@ namespace UnityEngine
 		public void SetTrigger(string name) => Triggers.Add(name);
 
 		/// <summary>
-		/// Called each frame: the clip time advances by dt while enabled and active; each event whose time
+		/// Called each frame: the clip time advances by dt while active; each event whose time
 		/// is passed calls its method (any visibility) on the object's behaviours; the clip loops.
 		/// </summary>
 		internal void Advance(float dt)
 		{
-			if (!enabled || !gameObject.activeInHierarchy || clip is null || clip.length <= 0) return;
+			if (!gameObject.activeInHierarchy || clip is null || clip.length <= 0) return;
 			float from = time, to = time + dt;
-			AnimationEvent[] events = clip.events;
 			for (float lap = 0; lap < to; lap += clip.length)
-				foreach (AnimationEvent e in events)
+				foreach (AnimationEvent e in clip.events)
 					if (e.time + lap >= from && e.time + lap < to)
-						foreach (MonoBehaviour b in GetComponents<MonoBehaviour>()) PlayerLoop.Call(b, e.functionName);
+						foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>()) PlayerLoop.Call(b, e.functionName);
 			time = to % clip.length;
 		}
 	}
@@ -79,14 +73,13 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public bool isPlaying { get; private set; }
 		public void Play() => Play(true);
-		public void Play(bool withChildren) => Set(true, withChildren);
-		public void Stop() => Stop(true);
-		public void Stop(bool withChildren) => Set(false, withChildren);
+		/// <summary>Always with the children (the callers pass true).</summary>
+		public void Play(bool withChildren) => Set(true);
+		public void Stop(bool withChildren) => Set(false);
 
-		void Set(bool playing, bool withChildren)
+		void Set(bool playing)
 		{
-			if (!withChildren) isPlaying = playing;
-			else foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = playing;
+			foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = playing;
 		}
 	}
 }

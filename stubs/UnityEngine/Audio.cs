@@ -12,7 +12,7 @@ namespace UnityEngine
 			new AudioClip { name = name, length = (float)lengthSamples / frequency };
 	}
 
-	public class AudioSource : Behaviour
+	public class AudioSource : Component
 	{
 		bool playing;
 		float startTime;

@@ -3,7 +3,6 @@
 // then Y, as in Unity.
 using System;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -20,13 +19,9 @@ namespace UnityEngine
 		public static Vector2 right => new Vector2(1, 0);
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => MathF.Sqrt(sqrMagnitude);
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static float Dot(Vector2 lhs, Vector2 rhs) => lhs.x * rhs.x + lhs.y * rhs.y;
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-		public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y));
-		public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y));
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -54,10 +49,8 @@ namespace UnityEngine
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 up => new Vector3(0, 1, 0);
 		public static Vector3 down => new Vector3(0, -1, 0);
-		public static Vector3 left => new Vector3(-1, 0, 0);
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public static Vector3 forward => new Vector3(0, 0, 1);
-		public static Vector3 back => new Vector3(0, 0, -1);
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => MathF.Sqrt(sqrMagnitude);
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
@@ -65,19 +58,14 @@ namespace UnityEngine
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 		public static float Dot(Vector3 lhs, Vector3 rhs) => lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
 		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => a * d;
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-		/// <summary>Approximate, as in Unity: the difference's square length is below 1e-10.</summary>
-		public static bool operator ==(Vector3 lhs, Vector3 rhs) => (lhs - rhs).sqrMagnitude < 1e-10f;
-		public static bool operator !=(Vector3 lhs, Vector3 rhs) => !(lhs == rhs);
 		public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
@@ -144,36 +132,21 @@ namespace UnityEngine
 			Vector3 t = 2 * Vector3.Cross(u, point);
 			return point + rotation.w * t + Vector3.Cross(u, t);
 		}
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 	}
 
-	/// <summary>A 4x4 matrix; fields mRC (row R, column C), stored column by column.</summary>
+	/// <summary>A 4x4 transform matrix, fields mRC (row R, column C); the bottom row is always 0 0 0 1, so it has no fields.</summary>
 	public struct Matrix4x4
 	{
-		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-		public float this[int row, int column]
-		{
-			get => Unsafe.Add(ref m00, column * 4 + row);
-			set => Unsafe.Add(ref m00, column * 4 + row) = value;
-		}
-		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
+		public float m00, m10, m20, m01, m11, m21, m02, m12, m22, m03, m13, m23;
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Vector3 x = q * new Vector3(s.x, 0, 0), y = q * new Vector3(0, s.y, 0), z = q * new Vector3(0, 0, s.z);
-			return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1 };
+			return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = pos.x, m13 = pos.y, m23 = pos.z };
 		}
 		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
 			m00 * p.x + m01 * p.y + m02 * p.z + m03,
 			m10 * p.x + m11 * p.y + m12 * p.z + m13,
 			m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-		{
-			var m = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-			return m;
-		}
 	}
 
 	/// <summary>An axis-aligned rectangle; Contains takes min inclusive and max exclusive, as Unity.</summary>
@@ -187,18 +160,16 @@ namespace UnityEngine
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 		public Vector2 position => new Vector2(x, y);
-		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
+		public Vector2 size => new Vector2(width, height);
 		public Vector2 center { get => new Vector2(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
 		public Vector2 min => new Vector2(xMin, yMin);
 		public Vector2 max => new Vector2(xMax, yMax);
-		/// <summary>Setting a side moves that side only (the opposite side stays).</summary>
-		public float xMin { get => x; set { width += x - value; x = value; } }
-		public float yMin { get => y; set { height += y - value; y = value; } }
-		public float xMax { get => x + width; set => width = value - x; }
-		public float yMax { get => y + height; set => height = value - y; }
+		public float xMin => x;
+		public float yMin => y;
+		public float xMax => x + width;
+		public float yMax => y + height;
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		public bool Contains(Vector3 point) => Contains((Vector2)point);
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 	}
 
@@ -207,19 +178,12 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
 		public Vector3 center { get; set; }
 		public Vector3 extents { get; set; }
-		public Vector3 size { get => extents * 2; set => extents = value / 2; }
+		public Vector3 size => extents * 2;
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
 		void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) / 2; center = min + extents; }
 		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 		public void Encapsulate(Bounds bounds) => SetMinMax(Vector3.Min(min, bounds.min), Vector3.Max(max, bounds.max));
-		/// <summary>Min and max inclusive.</summary>
-		public bool Contains(Vector3 point)
-		{
-			Vector3 a = min, b = max;
-			return point.x >= a.x && point.x <= b.x && point.y >= a.y && point.y <= b.y && point.z >= a.z && point.z <= b.z;
-		}
-		public override string ToString() => $"Center: {center}, Extents: {extents}";
 	}
 
 	public struct Color
@@ -231,14 +195,6 @@ namespace UnityEngine
 		public static Color blue => new Color(0, 0, 1);
 		public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f);
 		public static Color white => new Color(1, 1, 1);
-		public static Color black => new Color(0, 0, 0);
-		public static Color clear => new Color(0, 0, 0, 0);
-		public static Color Lerp(Color a, Color b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	/// <summary>A colour of four bytes.</summary>
@@ -246,19 +202,12 @@ namespace UnityEngine
 	{
 		public byte r, g, b, a;
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-		static byte B(float f) => (byte)MathF.Round(Mathf.Clamp01(f) * 255);
 	}
 
 	public static class Mathf
 	{
-		public const float PI = 3.14159274f;
 		public const float Deg2Rad = 0.0174532924f;
 		public const float Rad2Deg = 57.29578f;
-		public static float Sin(float f) => MathF.Sin(f);
-		public static float Cos(float f) => MathF.Cos(f);
-		public static float Sqrt(float f) => MathF.Sqrt(f);
 		public static float Abs(float f) => MathF.Abs(f);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
@@ -268,35 +217,23 @@ namespace UnityEngine
 		public static float Sign(float f) => f >= 0 ? 1 : -1;
 		public static float Floor(float f) => MathF.Floor(f);
 		public static float Ceil(float f) => MathF.Ceiling(f);
-		/// <summary>Halves round to even (as Unity).</summary>
-		public static float Round(float f) => MathF.Round(f);
-		public static int RoundToInt(float f) => (int)MathF.Round(f);
 		public static int FloorToInt(float f) => (int)MathF.Floor(f);
-		public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 		public static float Clamp01(float value) => Clamp(value, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float MoveTowards(float current, float target, float maxDelta) =>
 			Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2 * t * t * t + 3 * t * t;
-			return to * t + from * (1 - t);
-		}
 		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8);
 	}
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
+		static readonly System.Random rng = new System.Random();
 		/// <summary>In [0, 1], both ends included.</summary>
 		public static float value => (float)(rng.Next(int.MaxValue) / (double)(int.MaxValue - 1));
 		/// <summary>In [min, max], both ends included.</summary>
 		public static float Range(float min, float max) => min + (max - min) * value;
 		/// <summary>In [min, max): max excluded.</summary>
 		public static int Range(int min, int max) => rng.Next(min, max);
-		public static void InitState(int seed) => rng = new System.Random(seed);
 	}
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 		/// <summary>Set by MarkDynamic (a hint only).</summary>
 		internal bool dynamic;
 
-		public Mesh() { }
-
 		/// <summary>Setting the vertices recalculates the bounds.</summary>
 		public Vector3[] vertices { get => Copy(_vertices); set { _vertices = Copy(value); RecalculateBounds(); } }
 		public int[] triangles { get => Copy(_triangles); set => _triangles = Copy(value); }
@@ -45,14 +43,12 @@ namespace UnityEngine
 			bounds = default;
 		}
 
-		public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-
 		/// <summary>
 		/// Replaces this mesh by the instances' meshes one after another (one triangle list): vertices
-		/// through each instance's matrix when useMatrices, triangles offset; uv, uv2 and colors32 kept
-		/// when any of the meshes has them (zeros for a mesh without).
+		/// through each instance's matrix, triangles offset; uv, uv2 and colors32 kept when any of the
+		/// meshes has them (zeros for a mesh without).
 		/// </summary>
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices = true)
+		public void CombineMeshes(CombineInstance[] combine)
 		{
 			var v = new List<Vector3>();
 			var t = new List<int>();
@@ -66,7 +62,7 @@ namespace UnityEngine
 				if (m is null) continue;
 				int n = m.vertexCount;
 				foreach (int i in m._triangles) t.Add(i + v.Count);
-				foreach (Vector3 p in m._vertices) v.Add(useMatrices ? ci.transform.MultiplyPoint3x4(p) : p);
+				foreach (Vector3 p in m._vertices) v.Add(ci.transform.MultiplyPoint3x4(p));
 				Put(uv, m._uv, n, ref anyUv);
 				Put(uv2, m._uv2, n, ref anyUv2);
 				Put(c, m._colors32, n, ref anyC);

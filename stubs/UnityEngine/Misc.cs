@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		/// <summary>Stand-in record: this frame's Debug.DrawLine calls.</summary>
 		public static List<(Vector3 start, Vector3 end, Color color)> Lines { get; } = new List<(Vector3, Vector3, Color)>();
-		public static void Log(object message) => Console.Error.WriteLine(message);
 		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) => Lines.Add((start, end, color));
@@ -31,11 +30,8 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		/// <summary>Unity's built-in layers; -1 for any other name.</summary>
-		public static int NameToLayer(string layerName) => layerName switch
-		{
-			"Default" => 0, "TransparentFX" => 1, "Ignore Raycast" => 2, "Water" => 4, "UI" => 5, _ => -1
-		};
+		/// <summary>Unity's built-in layers the callers name ("Default" 0, "UI" 5); -1 for any other name.</summary>
+		public static int NameToLayer(string layerName) => layerName switch { "Default" => 0, "UI" => 5, _ => -1 };
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

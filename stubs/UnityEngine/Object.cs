@@ -20,20 +20,19 @@ namespace UnityEngine
 		}
 
 		static bool Alive(Object o) => o is not null && !o.destroyed;
-		public static implicit operator bool(Object exists) => Alive(exists);
 		public static bool operator ==(Object x, Object y) => Alive(x) || Alive(y) ? ReferenceEquals(x, y) : true;
 		public static bool operator !=(Object x, Object y) => !(x == y);
 		public override string ToString() => name;
-		/// <summary>DontSave keeps the object out of FindObjectsOfType; copies start with None.</summary>
+		/// <summary>DontSave keeps the object out of FindObjectsOfType; copies start without it.</summary>
 		public HideFlags hideFlags { get; set; }
 
 		/// <summary>Destroys the object at the end of the frame.</summary>
-		public static void Destroy(Object obj) { if (obj) PlayerLoop.destroyed.Add(obj); }
+		public static void Destroy(Object obj) { if (obj != null) PlayerLoop.destroyed.Add(obj); }
 		public static void DestroyObject(Object obj) => Destroy(obj);
 		/// <summary>Destroys the object now (a game object with its children and components).</summary>
 		public static void DestroyImmediate(Object obj)
 		{
-			if (!obj) return;
+			if (obj == null) return;
 			if (obj is GameObject go) go.DestroyTree();
 			else if (obj is Component c) c.gameObject.components.Remove(c);
 			obj.destroyed = true;
@@ -56,23 +55,14 @@ namespace UnityEngine
 		}
 		static bool Listed(Object o) => (o.hideFlags & HideFlags.DontSave) == 0;
 
-		public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, position, rotation);
-
 		/// <summary>
 		/// Copies the game object (of a component: its game object, returning the copy's component) with
 		/// its hierarchy and every component's fields. References to objects inside the copied hierarchy
 		/// point at the copies (also inside arrays and lists, which are copied); others are kept.
 		/// </summary>
-		static T Clone<T>(T original, Vector3? position, Quaternion? rotation) where T : Object
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			GameObject go = (original as Component)?.gameObject ?? original as GameObject;
-			if (go is null)
-			{
-				var o = (Object)((Object)original).MemberwiseClone();
-				o.name += "(Clone)";
-				return (T)o;
-			}
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = go.CopyTree(map);
 			foreach (var pair in map)
@@ -81,8 +71,8 @@ namespace UnityEngine
 						foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 							f.SetValue(pair.Value, CopyValue(f.GetValue(c), map));
 			copy.name = go.name + "(Clone)";
-			copy.transform.position = position ?? go.transform.position;
-			copy.transform.rotation = rotation ?? go.transform.rotation;
+			copy.transform.position = position;
+			copy.transform.rotation = rotation;
 			copy.transform.localScale = go.transform.localScale;
 			copy.SetActive(go.active);
 			return (T)map[original];
@@ -112,27 +102,25 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 		public GameObject gameObject { get; internal set; }
-		public Transform transform { get => gameObject.transform; set => gameObject.transform = value; }
+		public Transform transform => gameObject.transform;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			T[] a = GetComponentsInChildren<T>(includeInactive);
+			return a.Length > 0 ? a[0] : default;
+		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
 		internal void Wake()
 		{
 			if (awoken) return;
 			awoken = true;
-			if (this is MonoBehaviour) PlayerLoop.Call(this, "Awake");
+			if (this is MonoBehaviour b) PlayerLoop.Call(b, "Awake");
 		}
 	}
 
-	public class Behaviour : Component
-	{
-		public bool enabled { get; set; } = true;
-	}
-
 	/// <summary>Its Awake, Start and Update (any visibility) are called by the frame loop.</summary>
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
 		public void StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
 		public void StopAllCoroutines()
@@ -151,7 +139,6 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool active = true, keep;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -162,7 +149,7 @@ namespace UnityEngine
 			Wake();
 		}
 
-		public Transform transform { get; set; }
+		public Transform transform { get; }
 		public int layer { get; set; }
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
@@ -181,12 +168,11 @@ namespace UnityEngine
 			foreach (Transform t in transform.children.ToArray()) t.gameObject.Wake();
 		}
 
-		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type componentType)
+		public T AddComponent<T>() where T : Component
 		{
-			Component c = Add(componentType);
+			Component c = Add(typeof(T));
 			if (activeInHierarchy) c.Wake();
-			return c;
+			return (T)c;
 		}
 		Component Add(Type type)
 		{
@@ -206,11 +192,6 @@ namespace UnityEngine
 			var r = new List<T>();
 			foreach (Component c in components) if (c is T t) r.Add(t);
 			return r.ToArray();
-		}
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] a = GetComponentsInChildren<T>(includeInactive);
-			return a.Length > 0 ? a[0] : default;
 		}
 		/// <summary>This object's components and its children's, depth first.</summary>
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -256,10 +237,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum Space { World, Self }
+	public enum Space { World }
 
 	[Flags]
-	public enum HideFlags { None = 0, DontSave = 52 }
+	public enum HideFlags { DontSave = 52 }
 
 	/// <summary>Position, rotation and scale relative to the parent.</summary>
 	public class Transform : Component
@@ -302,7 +283,6 @@ namespace UnityEngine
 			set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
 		public Vector3 TransformPoint(Vector3 position)
@@ -316,11 +296,7 @@ namespace UnityEngine
 			position = Quaternion.Inverse(localRotation) * (position - localPosition);
 			return new Vector3(position.x / localScale.x, position.y / localScale.y, position.z / localScale.z);
 		}
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.World) rotation = q * rotation;
-			else localRotation = localRotation * q;
-		}
+		/// <summary>About a world axis (the callers' only space).</summary>
+		public void Rotate(Vector3 axis, float angle, Space relativeTo) => rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 	}
 }

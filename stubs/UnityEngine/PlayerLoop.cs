@@ -27,7 +27,6 @@ namespace UnityEngine
 			Graphics.Draws.Clear();
 			Debug.Lines.Clear();
 			Time.time += FrameTime;
-			Time.deltaTime = Time.smoothDeltaTime = FrameTime;
 			Time.frameCount++;
 			SceneManager.Step();
 			var behaviours = new List<MonoBehaviour>();
@@ -38,7 +37,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours)
 				if (Runs(b) && b.started) Call(b, "Update");
 			foreach (Coroutine c in coroutines.ToArray())
-				if (!c.endOfFrame && Time.frameCount >= c.frame && Time.time >= c.until) Resume(c);
+				if (!c.endOfFrame && Time.frameCount >= c.frame) Resume(c);
 			foreach (GameObject go in GameObject.all.ToArray())
 				foreach (Component c in go.components.ToArray()) if (c is Animator a) a.Advance(Time.deltaTime);
 			foreach (Coroutine c in coroutines.ToArray())
@@ -60,21 +59,18 @@ namespace UnityEngine
 			coroutines.Clear();
 			Time.time = 0;
 			Time.frameCount = 0;
-			Time.deltaTime = Time.smoothDeltaTime = FrameTime;
 			Input.SetTouches();
-			Screen.width = 1280;
-			Screen.height = 720;
 			Graphics.Draws.Clear();
 			Debug.Lines.Clear();
 			AudioSource.Played.Clear();
 			SceneManager.Clear();
 		}
 
-		static bool Runs(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
+		static bool Runs(MonoBehaviour b) => !b.destroyed && b.gameObject.activeInHierarchy;
 
 		/// <summary>Calls the parameterless method of that name (any visibility) when the type has one;
 		/// an IEnumerator it returns runs as a coroutine.</summary>
-		internal static void Call(Component target, string name)
+		internal static void Call(MonoBehaviour target, string name)
 		{
 			Type type = target.GetType();
 			if (!methods.TryGetValue((type, name), out MethodInfo m))
@@ -83,8 +79,8 @@ namespace UnityEngine
 					m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, Type.EmptyTypes);
 				methods[(type, name)] = m;
 			}
-			if (m?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null) is IEnumerator e && target is MonoBehaviour b)
-				StartCoroutine(b, e);
+			if (m?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null) is IEnumerator e)
+				StartCoroutine(target, e);
 		}
 
 		/// <summary>Runs the routine up to its first yield; it then resumes in the frame loop.</summary>
@@ -98,7 +94,7 @@ namespace UnityEngine
 
 		static void Resume(Coroutine c)
 		{
-			if (c.owner && c.owner.gameObject.activeInHierarchy) Step(c);
+			if (c.owner != null && c.owner.gameObject.activeInHierarchy) Step(c);
 			else coroutines.Remove(c);
 		}
 
@@ -113,7 +109,6 @@ namespace UnityEngine
 				if (y is IEnumerator sub) { c.stack.Push(sub); continue; }
 				c.endOfFrame = y is WaitForEndOfFrame;
 				c.frame = Time.frameCount + 1;
-				c.until = y is WaitForSeconds w ? Time.time + w.seconds : 0;
 				return;
 			}
 			coroutines.Remove(c);
@@ -127,25 +122,16 @@ namespace UnityEngine
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool endOfFrame, stopped;
 		internal int frame;
-		internal float until;
 	}
 
-	public sealed class WaitForEndOfFrame
-	{
-		public WaitForEndOfFrame() { }
-	}
-
-	public sealed class WaitForSeconds
-	{
-		internal float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
+	public sealed class WaitForEndOfFrame { }
 
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; } = PlayerLoop.FrameTime;
-		public static float smoothDeltaTime { get; internal set; } = PlayerLoop.FrameTime;
+		/// <summary>The fixed frame time, as smoothDeltaTime.</summary>
+		public static float deltaTime => PlayerLoop.FrameTime;
+		public static float smoothDeltaTime => PlayerLoop.FrameTime;
 		public static int frameCount { get; internal set; }
 	}
 
@@ -155,7 +141,6 @@ namespace UnityEngine
 		internal string scene;
 		public bool allowSceneActivation { get; set; } = true;
 		public float progress { get; internal set; }
-		public bool isDone { get; internal set; }
 	}
 }
 
@@ -188,7 +173,6 @@ namespace UnityEngine.SceneManagement
 				pending = null;
 				Activate(op.scene);
 				op.progress = 1;
-				op.isDone = true;
 			}
 			else pending.progress = Math.Min(0.9f, pending.progress + 0.3f);
 		}

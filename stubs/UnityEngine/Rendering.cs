@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	/// <summary>An orthographic camera looking along +z without rotation.</summary>
-	public class Camera : Behaviour
+	public class Camera : Component
 	{
 		public float orthographicSize { get; set; } = 5;
 		public bool orthographic { get; set; } = true;
@@ -33,8 +33,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	public static class SystemInfo
@@ -49,7 +49,6 @@ namespace UnityEngine
 		/// <summary>Shared with sharedMaterial (no per-renderer copy).</summary>
 		public Material material { get; set; }
 		public Material sharedMaterial { get => material; set => material = value; }
-		public bool enabled { get; set; } = true;
 
 		/// <summary>The world box around the MeshFilter's mesh bounds (the position when there is none).</summary>
 		public Bounds bounds
@@ -108,8 +107,6 @@ namespace UnityEngine
 	{
 		/// <summary>Stand-in record: this frame's draws.</summary>
 		public static List<DrawCall> Draws { get; } = new List<DrawCall>();
-		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) =>
-			DrawMesh(mesh, Matrix4x4.TRS(position, rotation, Vector3.one), material, layer);
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) =>
 			Draws.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer });
 	}
