@@ -604,9 +604,11 @@ public class CollisionSystem
         // Colliders touching the world collider are skipped in every group. Characters are
         // selected by the mask bit alone. Object lists check both the list's layer and each
         // collider's own Layer. Moving platforms also need a valid collision direction.
+        // Characters are walked from the end, so a visitor may move the visited one to another
+        // realm.
         if ((layerMask & CollisionLayer.Characters) != 0)
         {
-            for (int i = 0; i < Characters.Count; i++)
+            for (int i = Characters.Count - 1; i >= 0; i--)
             {
                 ICollider collider = Characters[i];
                 if (collider.Bounds.HitTest(rect) && IsBoundsWithinWorldBounds(collider.Bounds))

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Hands the world's touches to objects (Jellies.inputManager), below the GUI: a drag that starts
-/// on an object gives it the pan, a tap prepares its deletion and a second tap on it within
-/// JObjects.PrepareDeleteLenght deletes it. A tap on a shown door popup presses it instead.
+/// Hands the world's touches, those that begin off the GUI, to objects (Jellies.inputManager): a
+/// drag that starts on an object gives it the pan, a tap prepares its deletion and a second tap on
+/// it within JObjects.PrepareDeleteLenght deletes it. A tap on a shown door popup presses it instead.
 /// </summary>
 public class InputManager
 {
@@ -18,7 +18,7 @@ public class InputManager
 
 	public InputManager()
 	{
-		receiver = new TouchReceiver(TouchPriority.World, touch => true, true);
+		receiver = new TouchReceiver(TouchPriority.World, touch => !Jellies.GuiManager.IsPositionInGui(Jellies.GuiManager.ScreenToGui(touch.Position)), true);
 		pendingPan = NewPan();
 	}
 

@@ -22,6 +22,9 @@ public class JCharacterController : IColliderOwner
 	/// </summary>
 	public IColliderOwner LastCollision;
 
+	JObject standingOn;
+	int standingFrame;
+
 	public JCharacterController(Realm realm, Vector2 position)
 	{
 		this.realm = realm;
@@ -43,7 +46,8 @@ public class JCharacterController : IColliderOwner
 	}
 
 	/// <summary>
-	/// Landing on an object (moving down onto it) bounces it, as a bed does.
+	/// Landing on an object (moving down onto it) bounces it, as a bed does: only the first
+	/// downward contact with it after a frame without one, not each frame of resting on it.
 	/// </summary>
 	public void OnCollide(IColliderOwner owner, Vector2 direction)
 	{
@@ -51,7 +55,12 @@ public class JCharacterController : IColliderOwner
 		JObject jobject = owner as JObject;
 		if (jobject != null && direction.y < 0f)
 		{
-			jobject.BounceTrigger();
+			if (jobject != standingOn || Time.frameCount > standingFrame + 1)
+			{
+				jobject.BounceTrigger();
+			}
+			standingOn = jobject;
+			standingFrame = Time.frameCount;
 		}
 	}
 

@@ -47,8 +47,9 @@ public class JObjects
 		clock.TriggerOnTap = clock.TriggerOnMagic = true;
 		clock.TriggerSound = Scenes.Effect("ClockTicks");
 		clock.Clock = Child(clock.transform, "Clock", new Vector3(0f, 0.5f, 0f));
-		clock.HoursArm = Child(clock.Clock, "HoursArm", Vector3.zero);
-		clock.MinutesArm = Child(clock.Clock, "MinutesArm", Vector3.zero);
+		// The arms hang beside the wobbling Clock part, so their world angles keep the time.
+		clock.HoursArm = Child(clock.transform, "HoursArm", clock.Clock.localPosition);
+		clock.MinutesArm = Child(clock.transform, "MinutesArm", clock.Clock.localPosition);
 
 		// Toggles on tap; its looping steam follows the toggle.
 		CoffeePotObject pot = Add<CoffeePotObject>(JObjectType.CoffeePot, 1f, 1f);

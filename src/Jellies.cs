@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -21,6 +22,8 @@ public class Jellies : RootBehaviour<Jellies>
 	Settings settings;
 	Meshes meshes;
 	JelliesRenderer jelliesRenderer;
+	const float SwitchDelay = 1f;
+	bool switching;
 
 	public static SimplyAudio Audio { get { return Loader.Audio; } }
 	public static World CurrentWorld { get { return Instance.world; } }
@@ -68,13 +71,25 @@ public class Jellies : RootBehaviour<Jellies>
 	}
 
 	/// <summary>
-	/// onSwitched runs while the door's realm is still current; then the other realm becomes
-	/// current and the camera follows position.
+	/// The camera follows position at once; after SwitchDelay (the door swings meanwhile)
+	/// onSwitched runs while the door's realm is still current, then the other realm becomes
+	/// current. A call while a switch is under way does nothing.
 	/// </summary>
 	public void SwitchRealm(JObjectView view, Vector2 position, Action onSwitched)
 	{
+		if (switching)
+			return;
+		switching = true;
+		SingleMasterBehaviour<GameCamera>.Instance.Follow(position);
+		StartCoroutine(SwitchAfterDelay(onSwitched));
+	}
+
+	IEnumerator SwitchAfterDelay(Action onSwitched)
+	{
+		for (float time = 0f; time < SwitchDelay; time += Time.deltaTime)
+			yield return null;
 		onSwitched();
 		CurrentWorld.SwitchCurrentRealm();
-		SingleMasterBehaviour<GameCamera>.Instance.Follow(position);
+		switching = false;
 	}
 }

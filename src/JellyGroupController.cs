@@ -5,7 +5,7 @@ using UnityEngine;
 /// A group of jellies dragged from the inventory. Its position is its lower-left corner in GUI
 /// camera space while in the GUI and in game-world space while over the world (InGameCamera).
 /// While a pan is set it follows the pan's game position plus the pan offset; when the pan ends
-/// it calls onRelease with its game position.
+/// it calls onRelease with the game position of its lower-left cell's centre.
 /// </summary>
 public class JellyGroupController : IColliderOwner
 {
@@ -118,13 +118,16 @@ public class JellyGroupController : IColliderOwner
 				PanTapGesture released = pan;
 				pan = null;
 				released.Release();
-				onRelease(this, GamePosition);
+				// Half a cell on, so that the cell holding it is the one the corner covers most.
+				onRelease(this, GamePosition + new Vector2(0.5f, 0.5f));
 				return;
 			}
 			GuiManager gui = Jellies.GuiManager;
 			inGameCamera = !gui.IsPositionInGui(gui.ScreenToGui(pan.PullRawPanPositions()));
-			Vector2 game = pan.PullPanPositions() + (Vector2)panOffset;
-			collider.Position = inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game);
+			// The pan offset is in GUI units: in the GUI the grab point stays under the finger, over
+			// the world a GUI unit counts as a cell (the group's GUI size at scale 1).
+			Vector2 game = pan.PullPanPositions();
+			collider.Position = (inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game)) + (Vector2)panOffset;
 		}
 		if (active)
 		{

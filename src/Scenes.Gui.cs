@@ -39,8 +39,7 @@ public static partial class Scenes
 		inventory.InactiveX = 13f;
 		Transform panel = inventory.transform;
 		panel.position = new Vector3(inventory.InactiveX, 0.8f, 0);
-		Quad("InventoryPanel", panel, new Vector3(0, 0, 0.2f), new Vector2(6.2f, 7.4f));
-		inventory.ActiveMarker = Quad("ActiveMarker", panel, new Vector3(0, 0, 0.25f), new Vector2(1.1f, 1.1f));
+		inventory.ActiveMarker = Quad("ActiveMarker", panel, new Vector3(0, 0, 0.25f), new Vector2(0.8f, 0.8f));
 		inventory.ActiveMarker.SetActive(false);
 		InventoryCategory[] categories = { InventoryCategory.Blocks, InventoryCategory.Objects, InventoryCategory.PatternedBlocks };
 		inventory.InventoryTabs = new InventoryTabs { Tabs = new InventoryTab[categories.Length] };

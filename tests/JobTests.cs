@@ -69,7 +69,8 @@ public class JobTests
 
 		InventoryJellyItem item = toolbar.Inventory.GetComponentsInChildren<InventoryJellyItem>()[0];
 		Vector3 from = item.transform.position;
-		Vector3 to = new Vector3(-3f, 0f, 0f);
+		// The finger in the lower-left quarter of cell (10, 8).
+		Vector3 to = SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(new Vector2(10.25f, 8.25f));
 		ObjectTests.Touch(gui, from, TouchPhase.Began);
 		for (int i = 1; i <= 10; i++) {
 			ObjectTests.Touch(gui, Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
@@ -81,8 +82,7 @@ public class JobTests
 
 		Matrix filled = Matrix.Of(Jellies.CurrentWorld.CurrentRealm.Section.Matrix);
 		Assert.Single(filled.Cells);
-		Vector2 game = SingleMasterBehaviour<GameCamera>.Instance.PositionFromGuiCamera(to);
-		Assert.InRange(Vector2.Distance(filled.Cells[0] + new Vector2(0.5f, 0.5f), game), 0f, 1.5f);
+		Assert.Equal(new Vector2(10f, 8f), filled.Cells[0]);
 		Assert.Equal(item.GetCompoundType(), Jellies.JellyManager.JellyAtPosition(filled.Cells[0]).CompoundType);
 	}
 
@@ -105,14 +105,11 @@ public class JobTests
 		JCharacterController character = new JCharacterController(Jellies.CurrentWorld.CurrentRealm, new Vector2(10.5f, 11.5f));
 		((PrimitiveCollider)character.Collider).Velocity = new Vector2(0f, -3f);
 
+		// It keeps falling, as under gravity, and rests on the bed.
 		float lowest = restY;
 		for (int i = 0; i < 40; i++) {
 			PlayerLoop.RunFrame();
 			lowest = Mathf.Min(lowest, view.BounceObject.localPosition.y);
-			if (character.LastCollision != null) {
-				// Landed: it stops there.
-				((PrimitiveCollider)character.Collider).Velocity = Vector2.zero;
-			}
 		}
 		Assert.Same(bed, character.LastCollision);
 		Assert.True(lowest < restY - 0.1f);

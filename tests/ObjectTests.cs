@@ -44,6 +44,10 @@ public class ObjectTests
 	public void TapTriggersAndSecondTapDeletes()
 	{
 		GameFixture.StartGame();
+		// Under the toolbar's plate: the touch is the GUI's.
+		JObject hidden = Place(JObjectType.CoffeePot, 8, 2);
+		Tap(hidden.Center);
+		Assert.False(hidden.State.ToggleOn);
 		JObject pot = Place(JObjectType.CoffeePot, 15, 9);
 		Tap(pot.Center);
 		Assert.True(pot.State.ToggleOn);
@@ -86,14 +90,25 @@ public class ObjectTests
 	}
 
 	[Fact]
-	public void DoorPopupTapSwitchesRealm()
+	public void DoorPopupTapSwingsTheDoorThenSwitchesRealmWithEveryCharacterInIt()
 	{
 		GameFixture.StartGame();
+		World world = Jellies.CurrentWorld;
 		JObject door = Place(JObjectType.Door, 14, 8);
-		new JCharacterController(Jellies.CurrentWorld.CurrentRealm, new Vector2(14.5f, 8f));
+		JCharacterController first = new JCharacterController(world.CurrentRealm, new Vector2(14.5f, 8f));
+		JCharacterController second = new JCharacterController(world.CurrentRealm, new Vector2(14.6f, 8f));
 		PlayerLoop.RunFrames(15);
-		Tap(door.CurrentView.transform.position + new Vector3(0f, 2f, 0f));
-		Assert.Same(Jellies.CurrentWorld.IndoorRealm, Jellies.CurrentWorld.CurrentRealm);
+		DoorObject view = (DoorObject)door.CurrentView;
+		Tap(view.transform.position + new Vector3(0f, 2f, 0f));
+		PlayerLoop.RunFrames(30);
+		Assert.Same(world.OutdoorRealm, world.CurrentRealm);
+		Assert.InRange(view.Door.eulerAngles.y, 90f, 150f);
+
+		Tap(door.Center);
+		PlayerLoop.RunFrames(120);
+		Assert.Same(world.IndoorRealm, world.CurrentRealm);
+		Assert.False(world.OutdoorRealm.CollisionSystem.HitTest(door.Collider.Bounds, CollisionLayer.Characters));
+		Assert.Equal(first.Collider.Position, second.Collider.Position);
 	}
 
 	[Theory]
@@ -221,9 +236,13 @@ public class ObjectTests
 	{
 		GameFixture.StartGame();
 		ClockObject clock = (ClockObject)Place(JObjectType.Clock, 10, 10).CurrentView;
+		clock.OnTap();
+		PlayerLoop.RunFrames(10);
+		// Set while the face wobbles, read once it has settled.
 		DateTime before = DateTime.Now;
 		clock.UpdateAngles();
 		DateTime after = DateTime.Now;
+		PlayerLoop.RunFrames(120);
 
 		float hours = clock.HoursArm.eulerAngles.z;
 		Assert.InRange(hours, HourAngle(before) - 0.01f, HourAngle(after) + 0.01f);

@@ -82,6 +82,8 @@ public class StubsTests
 		picker.PickedPhoto("{\"width\":0,\"height\":0,\"size\":0}");
 		Assert.Equal(-1, handler.asked);
 		Assert.Equal(2, handler.cancelled);
+		picker.PickedPhoto("");
+		Assert.Equal(3, handler.cancelled);
 		Assert.False(NativeUtils.SavePngToAlbum(new byte[1]));
 	}
 }

@@ -19,8 +19,8 @@ namespace UnityEngine
 	public static class JsonUtility
 	{
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
-		/// <summary>Reads the public fields (and properties) named in the JSON.</summary>
-		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
+		/// <summary>Reads the public fields (and properties) named in the JSON; an empty string gives null.</summary>
+		public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
 	}
 
 	public static class Application
