@@ -64,7 +64,7 @@ public class InventoryJellyItem : InventoryItem
 			this.type = type;
 			JellyGroupController.Deinit();
 			Jellies.JellyGroupManager.RemoveJellyGroup(JellyGroupController);
-			JellyGroupController = null;
+			jellyGroupController = null;
 		}
 		JellyGroupController.SetPositionImmediate( JellyPositionRelativeToObject() );
 

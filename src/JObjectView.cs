@@ -306,7 +306,7 @@ public class JObjectView : MasterBehaviour
         guiScale += 0.6f * Mathf.Abs(rootObject.Size.y - rootObject.Size.x) * 0.125f;
         UpdateViewLayer();
         UpdateTargetScale();
-        SetScale(targetScale);
+        SetScale(1f);
         transform.localScale = Vector3.one * Scale;
         Vector2 vector = JObject.GridPositionToViewPosition(rootObject, rootObject.GridPosition);
         rootObject.Collider.Position = vector;
@@ -382,8 +382,8 @@ public class JObjectView : MasterBehaviour
 
     public void AnimateTapCreate()
     {
-        // Uses the base version, so an interrupted scale animation keeps its displaced position.
-        base.StopAllCoroutines();
+        // Uses the local override, so an interrupted scale animation gets its position restored.
+        StopAllCoroutines();
         StartCoroutine(AnimateScale(Jellies.JObjects.TapCreateCurve, Jellies.JObjects.TapCreateLength, 0.2f, 1f));
     }
 

@@ -26,6 +26,7 @@ public class JellyCombineInstanceList<T> where T : class
         {
             First = reusable;
             prev = reusable;
+            prev.Next = null;
         }
         else
         {

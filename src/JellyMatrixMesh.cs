@@ -1084,7 +1084,7 @@ public class JellyMatrixMesh
             if (disapperTopgrowth != null)
             {
                 float timeP = Mathf.Clamp01((Time.time - topgrowthTime) / topgrowthDuration);
-                float curveP = BlendCurve.Evaluate(timeP);
+                float curveP = topgrowthCurve.Evaluate(timeP);
                 if (timeP < 1)
                 {
                     toFinished = false;

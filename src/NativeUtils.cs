@@ -18,6 +18,7 @@ public static class NativeUtils
             IntPtr mid = AndroidJNIHelper.GetMethodID(cls_NativeBridge, "SavePngToAlbum", "([B)Z", true);
             returnValue = AndroidJNI.CallStaticBooleanMethod(cls_NativeBridge, mid, args);
         }
+        AndroidJNI.DeleteLocalRef(jArray);
 
 #       endif
         return returnValue;

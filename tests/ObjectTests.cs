@@ -80,7 +80,13 @@ public class ObjectTests
 		Vector3 from = item.transform.position;
 
 		AudioSource.Played.Clear();
-		Drag(gui, from, from + new Vector3(0f, 0.3f, 0f));
+		Touch(gui, from, TouchPhase.Began);
+		Touch(gui, from + new Vector3(0f, 0.3f, 0f), TouchPhase.Moved);
+		// Held over the GUI, the one-cell bomb shows at its GUI scale.
+		Assert.Equal(0.6f, Object.FindObjectsOfType<BombObject>().Single().transform.localScale.x, 3);
+		Touch(gui, from + new Vector3(0f, 0.3f, 0f), TouchPhase.Ended);
+		Input.SetTouches();
+		PlayerLoop.RunFrames(60);
 		Assert.Contains("PickUpItemFromInventory", AudioSource.Played);
 		Assert.Empty(Object.FindObjectsOfType<BombObject>());
 
