@@ -306,7 +306,7 @@ public class JObjectView : MasterBehaviour
         guiScale += 0.6f * Mathf.Abs(rootObject.Size.y - rootObject.Size.x) * 0.125f;
         UpdateViewLayer();
         UpdateTargetScale();
-        SetScale(1f);
+        Scale = targetScale;
         transform.localScale = Vector3.one * Scale;
         Vector2 vector = JObject.GridPositionToViewPosition(rootObject, rootObject.GridPosition);
         rootObject.Collider.Position = vector;
