@@ -85,15 +85,14 @@ public class CollisionSystem
             if ((probeCollider.LayerMask & objectCollider.Layer) != 0 && objectCollider.CollisionDirection.IsValidForDirection(probeDirection) && objectCollider.IsValidBetweenBounds(probeCollider.LocalBounds.Translate(probeCollider.Position), -0.01f) && !probeCollider.IsColliderIgnored(objectCollider))
             {
                 probeHit = true;
-                float num = objectCollider.CollisionDisplacement(probeCollider.LocalBounds.Translate(probePosition), probeDirection);
+                float displacement = objectCollider.CollisionDisplacement(probeCollider.LocalBounds.Translate(probePosition), probeDirection);
                 // A hit farther than probeLength + 0.3 still marks the probe as hit but adds no
                 // displacement.
-                if (num <= probeLength + 0.3f)
+                if (displacement <= probeLength + 0.3f)
                 {
                     // The extra 0.0001 leaves the collider just clear of the contact, so the next
                     // step does not start inside it.
-                    float bump = 0.0001f;
-                    maxDisplacement = Mathf.Max(maxDisplacement, num + bump);
+                    maxDisplacement = Mathf.Max(maxDisplacement, displacement + 0.0001f);
                 }
             }
             // Runs for every visited jelly, hit or not, so each jelly controller seen here is
@@ -272,17 +271,17 @@ public class CollisionSystem
         foreach (ICollider item in BlockingObjects)
         {
             DebugDraw.Rect(item.LocalBounds.Translate(item.Position), Color.red);
-            Vector2 vector = new Vector2(0.1f, 0.1f);
-            Vector2 a = vector / 2f;
-            Vector2 a2 = (Vector2)((JObject)item.Owner).Center;
+            Vector2 markerSize = new Vector2(0.1f, 0.1f);
+            Vector2 halfMarker = markerSize / 2f;
+            Vector2 center = ((JObject)item.Owner).Center;
             Vector2i gridPosition = ((JObject)item.Owner).GridPosition;
-            Vector2 a3 = new Vector2(gridPosition.X, gridPosition.Y);
-            DebugDraw.Rect(new Rect(a2 - a, vector), Color.green);
-            DebugDraw.Rect(new Rect(a3 - a, vector), Color.blue);
+            Vector2 gridCorner = new Vector2(gridPosition.X, gridPosition.Y);
+            DebugDraw.Rect(new Rect(center - halfMarker, markerSize), Color.green);
+            DebugDraw.Rect(new Rect(gridCorner - halfMarker, markerSize), Color.blue);
             if (((JObject)item.Owner).CurrentView != null)
             {
-                Vector2 a4 = (Vector2)((Component)((JObject)item.Owner).CurrentView).transform.position;
-                DebugDraw.Rect(new Rect(a4 - a, vector), Color.yellow);
+                Vector2 viewPosition = ((JObject)item.Owner).CurrentView.transform.position;
+                DebugDraw.Rect(new Rect(viewPosition - halfMarker, markerSize), Color.yellow);
             }
         }
         foreach (ICollider movingPlatform in MovingPlatforms)
@@ -322,26 +321,25 @@ public class CollisionSystem
     /// </summary>
     private bool CollideInDirection(ICollider collider, Vector2 direction, float length)
     {
-        float num = 0.001f;
-        bool result = false;
+        float minLength = 0.001f;
         // Lengths under 0.001 count as no movement. This also absorbs the zero length SolveUpdate
         // passes for an axis without velocity, where Mathf.Sign(0) gives 1.
-        if (length < num)
+        if (length < minLength)
         {
-            return result;
+            return false;
         }
-        Vector2 a = direction * length;
-        Vector2 vector = collider.TmpPosition + a;
-        collisionInDirectionProcessor.Reset(collider, length, vector, direction);
-        realm.JellyManager.VisitJellyControllersWithinRect(collider.LocalBounds.Translate(vector), collisionInDirectionProcessor);
+        Vector2 step = direction * length;
+        Vector2 newPosition = collider.TmpPosition + step;
+        collisionInDirectionProcessor.Reset(collider, length, newPosition, direction);
+        realm.JellyManager.VisitJellyControllersWithinRect(collider.LocalBounds.Translate(newPosition), collisionInDirectionProcessor);
         // Jelly controllers are probed directly above and again through this call, which filters
         // them by this mask and by the world edge.
-        VisitCollidersWithinRect(collider.LocalBounds.Translate(vector), CollisionLayer.BlockingObjects | CollisionLayer.JellyBehaviourObjects | CollisionLayer.MovingPlatforms, collisionInDirectionProcessor, direction);
-        collisionInDirectionProcessor.ApplyDisplacement(ref vector, ref a);
-        result = (a.sqrMagnitude > num * num);
-        collider.TmpVelocity -= a;
-        collider.TmpPosition = vector;
-        return result;
+        VisitCollidersWithinRect(collider.LocalBounds.Translate(newPosition), CollisionLayer.BlockingObjects | CollisionLayer.JellyBehaviourObjects | CollisionLayer.MovingPlatforms, collisionInDirectionProcessor, direction);
+        collisionInDirectionProcessor.ApplyDisplacement(ref newPosition, ref step);
+        bool moved = step.sqrMagnitude > minLength * minLength;
+        collider.TmpVelocity -= step;
+        collider.TmpPosition = newPosition;
+        return moved;
     }
 
     /// <summary>
@@ -350,10 +348,10 @@ public class CollisionSystem
     /// </summary>
     private void ConstrainToWorld(ICollider collider)
     {
-        Vector3 a = DistanceOutsideWorldBounds(collider.LocalBounds.Translate(collider.TmpPosition));
-        if (a.sqrMagnitude > 0f)
+        Vector3 outside = DistanceOutsideWorldBounds(collider.LocalBounds.Translate(collider.TmpPosition));
+        if (outside.sqrMagnitude > 0f)
         {
-            collider.TmpPosition -= Vec2.New(a);
+            collider.TmpPosition -= Vec2.New(outside);
             collider.TmpVelocity = collider.TmpPosition - collider.Position;
         }
     }
@@ -370,8 +368,8 @@ public class CollisionSystem
             {
                 continue;
             }
-            Vector2 a = external ? collider.ExternalVelocity : collider.Velocity;
-            if (a == Vector2.zero)
+            Vector2 velocity = external ? collider.ExternalVelocity : collider.Velocity;
+            if (velocity == Vector2.zero)
             {
                 // Zeroed so SolveUpdate skips this character.
                 collider.TmpVelocity = Vector2.zero;
@@ -379,7 +377,7 @@ public class CollisionSystem
             }
             // Frame time is capped at 0.12 s so a long frame cannot make one huge move. At
             // velocity (5, 0) and a 0.2 s frame the move is (0.6, 0).
-            collider.TmpVelocity = a * Mathf.Min(Time.deltaTime, 0.12f);
+            collider.TmpVelocity = velocity * Mathf.Min(Time.deltaTime, MAX_POSITION_UPDATE);
             collider.TmpPosition = collider.Position + collider.TmpVelocity;
             ConstrainToWorld(collider);
         }
@@ -398,21 +396,21 @@ public class CollisionSystem
             {
                 continue;
             }
-            int num = 10;
-            bool flag;
+            int roundsLeft = 10;
+            bool moved;
             // The loop ends when neither axis advanced, the velocity is used up, or ten rounds
             // have run.
             do
             {
-                flag = false;
+                moved = false;
                 // x is stepped before y in every round, so at a corner the horizontal contact is
                 // resolved first.
-                float length = Mathf.Min(stepSize, Mathf.Abs(collider.TmpVelocity.x));
-                flag = (CollideInDirection(collider, Vector2.right * Mathf.Sign(collider.TmpVelocity.x), length) || flag);
-                float length2 = Mathf.Min(stepSize, Mathf.Abs(collider.TmpVelocity.y));
-                flag = (CollideInDirection(collider, Vector2.up * Mathf.Sign(collider.TmpVelocity.y), length2) || flag);
+                float lengthX = Mathf.Min(stepSize, Mathf.Abs(collider.TmpVelocity.x));
+                moved = CollideInDirection(collider, Vector2.right * Mathf.Sign(collider.TmpVelocity.x), lengthX) || moved;
+                float lengthY = Mathf.Min(stepSize, Mathf.Abs(collider.TmpVelocity.y));
+                moved = CollideInDirection(collider, Vector2.up * Mathf.Sign(collider.TmpVelocity.y), lengthY) || moved;
             }
-            while (flag && collider.TmpVelocity.sqrMagnitude >= 1E-06f && --num != 0);
+            while (moved && collider.TmpVelocity.sqrMagnitude >= 1E-06f && --roundsLeft != 0);
         }
     }
 
@@ -434,31 +432,28 @@ public class CollisionSystem
     /// </summary>
     private void SendCollisionsInDirection(ICollider collider, Vector2 direction, Vector2 oldPosition, bool applyExternalVelocity)
     {
-        float num = 0.0001f;
         // External velocity is added only off moving platforms, so the platform's own motion
         // raises no contacts.
-        float a = Vector2.Dot(direction, (!applyExternalVelocity) ? collider.Velocity : (collider.Velocity + collider.ExternalVelocity));
-        if (Mathf.Abs(a) < num)
+        float speed = Vector2.Dot(direction, (!applyExternalVelocity) ? collider.Velocity : (collider.Velocity + collider.ExternalVelocity));
+        if (Mathf.Abs(speed) < 0.0001f)
         {
             return;
         }
-        float num2 = 0.001f;
-        Vector2 a2 = Mathf.Sign(a) * direction;
+        Vector2 signedDirection = Mathf.Sign(speed) * direction;
         // Bounds are shifted 0.001 toward the motion to reach what the character is resting
         // against.
-        Vector2 vector = num2 * a2;
-        Rect bounds = collider.Bounds.Translate(vector);
+        Rect bounds = collider.Bounds.Translate(0.001f * signedDirection);
         // Touching the level edge reports the world itself and skips jelly contacts. Object
         // contacts are sent either way.
         if (Jellies.CurrentWorld.Collider.Collides(bounds))
         {
-            collider.Owner.OnCollide(Jellies.CurrentWorld, a2);
+            collider.Owner.OnCollide(Jellies.CurrentWorld, signedDirection);
         }
         else
         {
-            SendCollisionWithJellyControllers(collider, bounds, a2, oldPosition);
+            SendCollisionWithJellyControllers(collider, bounds, signedDirection, oldPosition);
         }
-        SendCollisionsWithObjects(collider, bounds, a2, oldPosition);
+        SendCollisionsWithObjects(collider, bounds, signedDirection, oldPosition);
     }
 
     /// <summary>
@@ -474,13 +469,13 @@ public class CollisionSystem
                 continue;
             }
             // The pre-move position is kept for the messengers' overlap test.
-            Vector2 position = collider.Position;
+            Vector2 oldPosition = collider.Position;
             collider.Position = collider.TmpPosition;
             bool applyExternalVelocity = !((JCharacterController)collider.Owner).IsOnMovingPlatform();
             if (sendMessages)
             {
-                SendCollisionsInDirection(collider, Vector2.right, position, applyExternalVelocity);
-                SendCollisionsInDirection(collider, Vector2.up, position, applyExternalVelocity);
+                SendCollisionsInDirection(collider, Vector2.right, oldPosition, applyExternalVelocity);
+                SendCollisionsInDirection(collider, Vector2.up, oldPosition, applyExternalVelocity);
             }
         }
     }
@@ -623,20 +618,20 @@ public class CollisionSystem
             {
                 for (int k = 0; k < ObjectLists[j].Count; k++)
                 {
-                    ICollider collider2 = ObjectLists[j][k];
-                    if ((layerMask & collider2.Layer) != 0 && collider2.Bounds.HitTest(rect) && IsBoundsWithinWorldBounds(collider2.Bounds))
+                    ICollider objectCollider = ObjectLists[j][k];
+                    if ((layerMask & objectCollider.Layer) != 0 && objectCollider.Bounds.HitTest(rect) && IsBoundsWithinWorldBounds(objectCollider.Bounds))
                     {
-                        visitor.Visit(collider2);
+                        visitor.Visit(objectCollider);
                     }
                 }
             }
         }
         for (int l = 0; l < MovingPlatforms.Count; l++)
         {
-            ICollider collider3 = MovingPlatforms[l];
-            if ((layerMask & collider3.Layer) != 0 && collider3.CollisionDirection.IsValidForDirection(direction) && collider3.Bounds.HitTest(rect) && IsBoundsWithinWorldBounds(collider3.Bounds))
+            ICollider platformCollider = MovingPlatforms[l];
+            if ((layerMask & platformCollider.Layer) != 0 && platformCollider.CollisionDirection.IsValidForDirection(direction) && platformCollider.Bounds.HitTest(rect) && IsBoundsWithinWorldBounds(platformCollider.Bounds))
             {
-                visitor.Visit(collider3);
+                visitor.Visit(platformCollider);
             }
         }
         // The shared jellyVisitationVisitor is reset on each call, so a visitor must not start
@@ -672,10 +667,10 @@ public class CollisionSystem
             {
                 for (int k = 0; k < ObjectLists[j].Count; k++)
                 {
-                    ICollider collider2 = ObjectLists[j][k];
-                    if ((layerMask & collider2.Layer) != 0 && collider2.Bounds.HitTest(position))
+                    ICollider objectCollider = ObjectLists[j][k];
+                    if ((layerMask & objectCollider.Layer) != 0 && objectCollider.Bounds.HitTest(position))
                     {
-                        visitor.Visit(collider2);
+                        visitor.Visit(objectCollider);
                     }
                 }
             }
@@ -730,9 +725,9 @@ public class CollisionSystem
         for (int i = 0; i < MovingPlatforms.Count; i++)
         {
             ICollider collider = MovingPlatforms[i];
-            float sqrMagnitude = (collider.Bounds.center - collider.Bounds.min).sqrMagnitude;
-            float sqrMagnitude2 = (collider.Bounds.center - position).sqrMagnitude;
-            if (sqrMagnitude2 < sqrMagnitude)
+            float sqrRadius = (collider.Bounds.center - collider.Bounds.min).sqrMagnitude;
+            float sqrDistance = (collider.Bounds.center - position).sqrMagnitude;
+            if (sqrDistance < sqrRadius)
             {
                 return collider.Owner as MovingPlatform;
             }
@@ -829,10 +824,10 @@ public class CollisionSystem
             {
                 for (int k = 0; k < ObjectLists[j].Count; k++)
                 {
-                    ICollider collider2 = ObjectLists[j][k];
-                    if ((layerMask & collider2.Layer) != 0 && collider2.Bounds.HitTest(position))
+                    ICollider objectCollider = ObjectLists[j][k];
+                    if ((layerMask & objectCollider.Layer) != 0 && objectCollider.Bounds.HitTest(position))
                     {
-                        return collider2;
+                        return objectCollider;
                     }
                 }
             }
@@ -868,9 +863,9 @@ public class CollisionSystem
         Rect bounds = Jellies.CurrentWorld.Bounds;
         // The 0.001 inset keeps the clamped point inside the level edge rather than on it. z
         // passes through unchanged.
-        float num = 0.001f;
-        position.x = Mathf.Clamp(position.x, bounds.min.x + num, bounds.max.x - num);
-        position.y = Mathf.Clamp(position.y, bounds.min.y + num, bounds.max.y - num);
+        float inset = 0.001f;
+        position.x = Mathf.Clamp(position.x, bounds.min.x + inset, bounds.max.x - inset);
+        position.y = Mathf.Clamp(position.y, bounds.min.y + inset, bounds.max.y - inset);
         return position;
     }
 
@@ -881,12 +876,12 @@ public class CollisionSystem
     /// </summary>
     public Vector3 DistanceOutsideWorldBounds(Rect bounds)
     {
-        Rect bounds2 = Jellies.CurrentWorld.Bounds;
+        Rect worldBounds = Jellies.CurrentWorld.Bounds;
         Vector3 result = Vector3.zero;
-        Vector2 lhs = bounds.min - bounds2.min;
-        Vector2 rhs = bounds.max - bounds2.max;
-        result.x = Mathf.Min(lhs.x, 0f) + Mathf.Max(rhs.x, 0f);
-        result.y = Mathf.Min(lhs.y, 0f) + Mathf.Max(rhs.y, 0f);
+        Vector2 pastMin = bounds.min - worldBounds.min;
+        Vector2 pastMax = bounds.max - worldBounds.max;
+        result.x = Mathf.Min(pastMin.x, 0f) + Mathf.Max(pastMax.x, 0f);
+        result.y = Mathf.Min(pastMin.y, 0f) + Mathf.Max(pastMax.y, 0f);
         return result;
     }
 }
