@@ -212,13 +212,13 @@ public class CompoundCollider : ICollider
     private Rect BoundsFromColliders(List<ICollider> colliders)
     {
         Rect result = default(Rect);
-        bool flag = true;
+        bool first = true;
         foreach (ICollider collider in colliders)
         {
-            if (flag)
+            if (first)
             {
                 result = collider.LocalBounds.Translate(collider.Position - Position);
-                flag = false;
+                first = false;
             }
             else
             {

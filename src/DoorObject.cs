@@ -13,7 +13,7 @@ public class DoorObject : JObjectView
 	private bool openingDoor;
 	private float popupTimer;
 	private bool isDeleted;
-	DoorObject.CharacterRealmTeleporter characterRealmTeleporter = new DoorObject.CharacterRealmTeleporter();
+	CharacterRealmTeleporter characterRealmTeleporter = new CharacterRealmTeleporter();
 
 	public override void Setup()
 	{
@@ -45,15 +45,15 @@ public class DoorObject : JObjectView
 			// centred on it. RoomSize 2 gives 4 by 5 cells.
 			for (int i = 0; i < this.RoomSize + 2; i++)
 			{
-				int num = this.rootObject.GridPosition.Y + i;
+				int y = this.rootObject.GridPosition.Y + i;
 				for (int j = 0; j <= this.RoomSize * 2; j++)
 				{
-					int num2 = this.rootObject.GridPosition.X + (j - this.RoomSize);
-					Vector2 vector = new Vector2((float)num2, (float)num);
-					Jelly jelly = otherRealm.JellyManager.JellyAtPosition(vector);
+					int x = this.rootObject.GridPosition.X + (j - this.RoomSize);
+					Vector2 cell = new Vector2(x, y);
+					Jelly jelly = otherRealm.JellyManager.JellyAtPosition(cell);
 					if (jelly != null && jelly.CompoundType == Section.InsideBaseJellyCompundType)
 					{
-						otherRealm.JellyManager.RemoveJellyAtPosition(vector, JellyAnimationFlag.REMOVE_AS_PICKED_UP);
+						otherRealm.JellyManager.RemoveJellyAtPosition(cell, JellyAnimationFlag.REMOVE_AS_PICKED_UP);
 					}
 				}
 			}

@@ -12,14 +12,14 @@ public class InvertedPrimitiveCollider : PrimitiveCollider
 
     public override float CollisionDisplacement(Rect bounds, Vector2 direction)
     {
-        Vector3 zero = Vector3.zero;
-        Vector2 lhs = bounds.min - Bounds.min;
-        Vector2 rhs = bounds.max - Bounds.max;
-        zero.x = Mathf.Min(lhs.x, 0f) + Mathf.Max(rhs.x, 0f);
-        zero.y = Mathf.Min(lhs.y, 0f) + Mathf.Max(rhs.y, 0f);
+        Vector3 outside = Vector3.zero;
+        Vector2 pastMin = bounds.min - Bounds.min;
+        Vector2 pastMax = bounds.max - Bounds.max;
+        outside.x = Mathf.Min(pastMin.x, 0f) + Mathf.Max(pastMax.x, 0f);
+        outside.y = Mathf.Min(pastMin.y, 0f) + Mathf.Max(pastMax.y, 0f);
         // Returns the squared outside distance and ignores direction. Being 0.3 out on x and 0.4
         // out on y gives 0.25.
-        return Vector3.Dot(zero, zero);
+        return Vector3.Dot(outside, outside);
     }
 
     public override bool Collides(Rect bounds)
