@@ -42,7 +42,7 @@ public class Jelly
 		for (int i = 0; i < 4; i++)
 		{
 			if (type[i] != JellyType.Empty)
-				return (JellyRenderType)(int)type[i];
+				return (JellyRenderType)type[i];
 		}
 		return JellyRenderType.MULTI;
 	}

@@ -43,11 +43,11 @@ public class JellyBlendMesh
 	}
 
 	/// <summary>
-	/// From where the running blend is now, to a.
+	/// From where the running blend is now, to target.
 	/// </summary>
-	public void SetFromCurrentBlendMesh(BlendMeshData a)
+	public void SetFromCurrentBlendMesh(BlendMeshData target)
 	{
-		Set(current, a.vertices, a);
+		Set(current, target.vertices, target);
 	}
 
 	public Mesh Blend(float t)

@@ -127,7 +127,7 @@ public class JellyGroupController : IColliderOwner
 			// The pan offset is in GUI units: in the GUI the grab point stays under the finger, over
 			// the world a GUI unit counts as a cell (the group's GUI size at scale 1).
 			Vector2 game = pan.PullPanPositions();
-			collider.Position = (inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game)) + (Vector2)panOffset;
+			collider.Position = (inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game)) + panOffset;
 		}
 		if (active)
 		{

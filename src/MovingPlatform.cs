@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// What characters stand on over a moving object: a collider over the object's on layer
+/// What characters stand on over a moving object: a collider over the object's bounds, on layer
 /// MovingPlatforms that stops only downward motion. Parented to the object's collider, it follows
 /// the object.
 /// </summary>

@@ -48,9 +48,9 @@ public class Realm
 	/// <summary>
 	/// Removes obj and its colliders (a held object leaves this way and keeps its view); destroy
 	/// also lets its platform go and destroys its view. a and b (true only for a user's delete)
-	/// and d (an exploded object without a view) ask nothing more of the realm.
+	/// and explodedWithoutView ask nothing more of the realm.
 	/// </summary>
-	public void DeleteObject(JObject obj, bool a, bool b, bool destroy, bool d = false)
+	public void DeleteObject(JObject obj, bool a, bool b, bool destroy, bool explodedWithoutView = false)
 	{
 		Objects.Remove(obj);
 		obj.RemoveCollider(this);
