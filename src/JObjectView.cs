@@ -95,23 +95,23 @@ public class JObjectView : MasterBehaviour
         Vector2 center = rootObject.Collider.Bounds.center;
         // Scales the offset from the collider centre so the view shrinks or grows about that
         // centre. For example, centre (2,2), position (3,2) and Scale 0.5 give (2.5,2).
-        Vector2 v = center + (newPosition - center) * Scale;
-        Vector3 vector = Vec3.New(v, 0f);
-        // Sets depth: -4 (MovingZ) puts a held item in front, background objects sit at 2 behind,
+        Vector2 scaled = center + (newPosition - center) * Scale;
+        Vector3 position = Vec3.New(scaled, 0f);
+        // Sets depth: MovingZ puts a held item in front, background objects sit at 2 behind,
         // and other world objects sit at -0.4.
         if (IsMoving())
         {
-            vector.z = -4f;
+            position.z = MovingZ;
         }
         else if (!InGameCamera)
         {
-            vector.z = rootObject.GuiZPos;
+            position.z = rootObject.GuiZPos;
         }
         else
         {
-            vector.z = ((!rootObject.Blueprint.BackgroundObject) ? -0.4f : 2f);
+            position.z = ((!rootObject.Blueprint.BackgroundObject) ? -0.4f : 2f);
         }
-        transform.position = vector + offset * Scale;
+        transform.position = position + offset * Scale;
     }
 
     void UpdateViewLayer()
@@ -174,14 +174,13 @@ public class JObjectView : MasterBehaviour
         Vector2 size = rootObject.Blueprint.Size;
         Rect rect = new Rect(Vec2.New(pos), size);
         // Pulls the rect back by however far it sticks out past the world bounds.
-        Vector3 vector = Jellies.CollisionSystem.DistanceOutsideWorldBounds(rect);
-        return pos - vector;
+        return pos - Jellies.CollisionSystem.DistanceOutsideWorldBounds(rect);
     }
 
     public bool PanOverToolbar(PanGesture pan)
     {
-        Vector3 v = Jellies.GuiManager.Camera.ScreenToWorldPoint(pan.PullRawPanPositions());
-        return Jellies.GuiManager.IsPositionInGui(v);
+        Vector3 guiPosition = Jellies.GuiManager.Camera.ScreenToWorldPoint(pan.PullRawPanPositions());
+        return Jellies.GuiManager.IsPositionInGui(guiPosition);
     }
 
     public override void Tick()
@@ -206,10 +205,10 @@ public class JObjectView : MasterBehaviour
                     }
                     if (!InGameCamera)
                     {
-                        Vector2 v = Vec2.New(Jellies.GuiManager.Camera.ScreenToWorldPoint(Input.Pan.PullRawPanPositions()));
+                        Vector2 guiPosition = Vec2.New(Jellies.GuiManager.Camera.ScreenToWorldPoint(Input.Pan.PullRawPanPositions()));
                         // Subtracting the local centre and PanOffset keeps the grab point under
                         // the finger.
-                        moveTarget = v - Vec2.New(rootObject.Collider.LocalBounds.center) - Input.PanOffset;
+                        moveTarget = guiPosition - Vec2.New(rootObject.Collider.LocalBounds.center) - Input.PanOffset;
                         moveToGridPos = moveTarget;
                     }
                     else
@@ -223,12 +222,12 @@ public class JObjectView : MasterBehaviour
                     {
                         SingleMasterBehaviour<GameCamera>.Instance.PushFor(Input.Pan.PullPanPositions());
                     }
-                    moveTarget.z = -4f;
-                    Vector2 v2 = rootObject.Collider.Position;
+                    moveTarget.z = MovingZ;
+                    Vector2 position = rootObject.Collider.Position;
                     // The factor deltaTime*10 closes about a sixth of the remaining gap per frame
                     // at 60 fps.
-                    v2 = Vector3.Lerp(v2, moveTarget, Time.deltaTime * 10f);
-                    rootObject.Collider.Position = v2;
+                    position = Vector3.Lerp(position, moveTarget, Time.deltaTime * 10f);
+                    rootObject.Collider.Position = position;
                 }
             }
             else
@@ -236,10 +235,8 @@ public class JObjectView : MasterBehaviour
                 EndMove();
             }
         }
-        float num = Mathf.Abs(Scale - targetScale);
-        float num2 = 0.001f;
         // Skipped while AnimateScale drives the transform. The 0.001 threshold ends the easing.
-        if (!isAnimatingScale && num > num2)
+        if (!isAnimatingScale && Mathf.Abs(Scale - targetScale) > 0.001f)
         {
             Scale = Mathf.Lerp(Scale, targetScale, Time.deltaTime * 5f);
             transform.localScale = Vector3.one * Scale;
@@ -283,8 +280,7 @@ public class JObjectView : MasterBehaviour
         float time = 0f;
         while (time < length)
         {
-            Vector2 v = Vector3.Lerp(start, moveTarget, time / length);
-            rootObject.Collider.Position = v;
+            rootObject.Collider.Position = Vector3.Lerp(start, moveTarget, time / length);
             yield return new WaitForEndOfFrame();
             time += Time.deltaTime;
         }
@@ -302,14 +298,13 @@ public class JObjectView : MasterBehaviour
         rootObject = newRootObject;
         // guiScale is 0.6 over the longer side plus 0.6*|h-w|/8. For a 2x1 item: 0.3 + 0.075 =
         // 0.375.
-        guiScale = 0.6f / ((rootObject.Size.y <= rootObject.Size.x) ? rootObject.Size.x : rootObject.Size.y);
-        guiScale += 0.6f * Mathf.Abs(rootObject.Size.y - rootObject.Size.x) * 0.125f;
+        guiScale = GuiScaleFactor / ((rootObject.Size.y <= rootObject.Size.x) ? rootObject.Size.x : rootObject.Size.y);
+        guiScale += GuiScaleFactor * Mathf.Abs(rootObject.Size.y - rootObject.Size.x) * 0.125f;
         UpdateViewLayer();
         UpdateTargetScale();
         Scale = targetScale;
         transform.localScale = Vector3.one * Scale;
-        Vector2 vector = JObject.GridPositionToViewPosition(rootObject, rootObject.GridPosition);
-        rootObject.Collider.Position = vector;
+        rootObject.Collider.Position = JObject.GridPositionToViewPosition(rootObject, rootObject.GridPosition);
         // Restores the toggled-on look on load. Looping particles play only on at least
         // semi-high-end devices.
         if (newRootObject.State.ToggleOn)
