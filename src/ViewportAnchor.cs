@@ -28,23 +28,23 @@ public class ViewportAnchor : MonoBehaviour
 	{
 		// Anchor indices 0, 1, 2 map to viewport 0, 0.5, 1, so Center/Center is (0.5, 0.5). The
 		// object's own z is passed as the viewport depth.
-		Vector3 vector = ViewportCamera.ViewportToWorldPoint(new Vector3((float)XAnchor * 0.5f, (float)YAnchor * 0.5f, base.transform.position.z));
+		Vector3 anchorPoint = ViewportCamera.ViewportToWorldPoint(new Vector3(XAnchor * 0.5f, YAnchor * 0.5f, transform.position.z));
 
-		Vector3 position = base.transform.position;
-		position.x = vector.x + Anchor.x;
-		position.y = vector.y + Anchor.y;
+		Vector3 position = transform.position;
+		position.x = anchorPoint.x + Anchor.x;
+		position.y = anchorPoint.y + Anchor.y;
 
 		if (PixelCorrect)
 		{
-			Vector3 vector2 = ViewportCamera.WorldToScreenPoint(position);
-			vector2.x = Mathf.Floor(vector2.x);
-			vector2.y = Mathf.Floor(vector2.y);
+			Vector3 screenPoint = ViewportCamera.WorldToScreenPoint(position);
+			screenPoint.x = Mathf.Floor(screenPoint.x);
+			screenPoint.y = Mathf.Floor(screenPoint.y);
 			// Flooring snaps to the lower-left screen pixel; z survives the round trip, so depth
 			// is unchanged.
-			position = ViewportCamera.ScreenToWorldPoint(vector2);
+			position = ViewportCamera.ScreenToWorldPoint(screenPoint);
 		}
 
-		base.transform.position = position;
+		transform.position = position;
 	}
 
 	// If the object is locked to its position, keep it anchored while rendering in the editor.
@@ -64,8 +64,8 @@ public class ViewportAnchor : MonoBehaviour
 	{
 		// Uses depth 0 here, unlike CorrectPosition, so offsets only agree for orthographic
 		// cameras.
-		Vector3 position = ViewportCamera.ViewportToWorldPoint(new Vector3((float)XAnchor * 0.5f, (float)YAnchor * 0.5f, 0));		
-		Anchor.x = base.transform.position.x - position.x;
-		Anchor.y = base.transform.position.y - position.y;
+		Vector3 position = ViewportCamera.ViewportToWorldPoint(new Vector3(XAnchor * 0.5f, YAnchor * 0.5f, 0));		
+		Anchor.x = transform.position.x - position.x;
+		Anchor.y = transform.position.y - position.y;
 	}
 }
