@@ -136,10 +136,10 @@ public class GuiToolbar : MasterBehaviour{
 
 		// The toolbar root sits at the bottom-left of the GUI frustum. Items are then placed in
 		// local space starting from zero.
-		Vector2 toolbarCenter = screenBottomLeft;
+		Vector2 leftItemsPosition = screenBottomLeft;
 
-		transform.position = toolbarCenter;
-		toolbarCenter = Vector3.zero;
+		transform.position = leftItemsPosition;
+		leftItemsPosition = Vector3.zero;
 
         Vector3 hiddenOffset = HiddenOffset();
 
@@ -150,10 +150,10 @@ public class GuiToolbar : MasterBehaviour{
             Vector3 position = item.transform.position;
 			// Each item is centred by its extents, then the cursor advances by its width. Widths 1
 			// and 1.5 give centres 0.5 and 1.75, and the cursor ends at 2.5.
-			Vector3 pos = item.LocalPosition = new Vector3(toolbarCenter.x + bounds.extents.x, toolbarCenter.y + bounds.extents.y, position.z);
+			Vector3 pos = item.LocalPosition = new Vector3(leftItemsPosition.x + bounds.extents.x, leftItemsPosition.y + bounds.extents.y, position.z);
             hideLerp.OriginalLocalPosition = pos;
             item.HideLerp.HiddenLocalPosition = item.HideLerp.OriginalLocalPosition + hiddenOffset;
-			toolbarCenter.x += bounds.size.x;
+			leftItemsPosition.x += bounds.size.x;
             item.Toolbar = this;
 		}
 
@@ -177,22 +177,22 @@ public class GuiToolbar : MasterBehaviour{
 		float itemHeight = LeftItems[0].Bounds.size.y;
 
 		RightBounds = new Rect(screenBottomLeft.x + rightItemsPosition.x, screenBottomLeft.y, screenTopRight.x - (screenBottomLeft.x + rightItemsPosition.x), itemHeight);
-		LeftBounds = new Rect(screenBottomLeft.x, screenBottomLeft.y, toolbarCenter.x, itemHeight);
+		LeftBounds = new Rect(screenBottomLeft.x, screenBottomLeft.y, leftItemsPosition.x, itemHeight);
 
 		Bounds ballBounds = RecursiveAdditions.TotalBounds(ScrollBall.gameObject);
 		// The gap is the right cursor minus the left cursor. A gap of 4 with a ball width of 2
 		// gives ratio 2, which Scale then clamps to MaxScale.
-		Vector2 cent = rightItemsPosition - toolbarCenter;
-		float newWidth = cent.x;
+		Vector2 gap = rightItemsPosition - leftItemsPosition;
+		float newWidth = gap.x;
 		float ratio = newWidth / ballBounds.size.x;
 
-		Vector2 center = (toolbarCenter + rightItemsPosition) / 2;
+		Vector2 center = (leftItemsPosition + rightItemsPosition) / 2;
 		// The ball is lifted by one eighth of its scaled half-height.
 		center.y = center.y + 0.125f * ballBounds.extents.y * ratio;
 
         HideLerp ballHideLerp = ScrollBall.HideLerp;
-        Vector3 ballOriginalPource = ballHideLerp.OriginalLocalPosition = ScrollBall.LocalPosition = new Vector3(center.x, center.y, ScrollBall.LocalPosition.z);
-        ballHideLerp.HiddenLocalPosition = ballOriginalPource + hiddenOffset;
+        Vector3 ballOriginalPosition = ballHideLerp.OriginalLocalPosition = ScrollBall.LocalPosition = new Vector3(center.x, center.y, ScrollBall.LocalPosition.z);
+        ballHideLerp.HiddenLocalPosition = ballOriginalPosition + hiddenOffset;
 		ScrollBall.Scale = ratio;
 
 
