@@ -27,7 +27,7 @@ namespace UnityEngine
 		public HideFlags hideFlags { get; set; }
 
 		/// <summary>Destroys the object at the end of the frame.</summary>
-		public static void Destroy(Object obj) { if (obj != null) PlayerLoop.destroyed.Add(obj); }
+		public static void Destroy(Object obj) { if (obj != null) PlayerLoop.toDestroy.Add(obj); }
 		public static void DestroyObject(Object obj) => Destroy(obj);
 		/// <summary>Destroys the object now (a game object with its children and components).</summary>
 		public static void DestroyImmediate(Object obj)
@@ -200,11 +200,11 @@ namespace UnityEngine
 			if (includeInactive || activeInHierarchy) Collect(r, includeInactive);
 			return r.ToArray();
 		}
-		void Collect<T>(List<T> r, bool inactive)
+		void Collect<T>(List<T> r, bool includeInactive)
 		{
 			foreach (Component c in components) if (c is T t) r.Add(t);
 			foreach (Transform ch in transform.children)
-				if (inactive || ch.gameObject.active) ch.gameObject.Collect(r, inactive);
+				if (includeInactive || ch.gameObject.active) ch.gameObject.Collect(r, includeInactive);
 		}
 
 		internal void DestroyTree()

@@ -13,13 +13,13 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		public const float FrameTime = 1f / 60f;
-		internal static List<Object> destroyed = new List<Object>();
+		internal static List<Object> toDestroy = new List<Object>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		/// <summary>
-		/// One frame: time advances, a pending scene activates, Start (once) then Update on the active
-		/// and enabled behaviours, coroutines resume, animators advance, end-of-frame waits resume, and
+		/// One frame: time advances, a pending scene activates, Start (once) then Update on the behaviours
+		/// active in the hierarchy, coroutines resume, animators advance, end-of-frame waits resume, and
 		/// the objects given to Destroy are destroyed.
 		/// </summary>
 		public static void RunFrame()
@@ -42,8 +42,8 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray()) if (c is Animator a) a.Advance(Time.deltaTime);
 			foreach (Coroutine c in coroutines.ToArray())
 				if (c.endOfFrame) Resume(c);
-			foreach (Object o in destroyed.ToArray()) Object.DestroyImmediate(o);
-			destroyed.Clear();
+			foreach (Object o in toDestroy.ToArray()) Object.DestroyImmediate(o);
+			toDestroy.Clear();
 		}
 
 		public static void RunFrames(int count)
@@ -55,7 +55,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in GameObject.all.ToArray()) Object.DestroyImmediate(go);
-			destroyed.Clear();
+			toDestroy.Clear();
 			coroutines.Clear();
 			Time.time = 0;
 			Time.frameCount = 0;
