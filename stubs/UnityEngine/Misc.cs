@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Debug (logs to standard error, lines recorded), JsonUtility (over
-// System.Text.Json, public fields), Application, LayerMask, attributes, BoxCollider2D and the
-// EventSystems namespace. Written from the callers.
+// System.Text.Json, public fields), Application, LayerMask, attributes and BoxCollider2D.
+// Written from the callers.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -45,10 +45,4 @@ namespace UnityEngine
 		public Vector2 offset { get; set; }
 		public Vector2 size { get; set; } = Vector2.one;
 	}
-}
-
-namespace UnityEngine.EventSystems
-{
-	/// <summary>Stand-in: only the namespace is used (JObjectInput.cs), so it holds one empty type.</summary>
-	internal static class EventSystemsNamespace { }
 }
