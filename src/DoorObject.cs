@@ -59,7 +59,7 @@ public class DoorObject : JObjectView
 			}
 		}
 		this.openingDoor = true;
-		Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.DoorOpens, 1f, -1f);
+		Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.DoorOpens, 1f, -1f);
 		Jellies.Instance.SwitchRealm(this, this.rootObject.Collider.Position + Vector2.up - Vector2.left * this.rootObject.Collider.LocalBounds.width / 2f,
 			delegate
 		{

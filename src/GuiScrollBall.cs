@@ -88,7 +88,7 @@ public class GuiScrollBall : MasterBehaviour {
 	}
 
 	public override void Setup () {
-		gameCamera = SingleMasterBehaviour<GameCamera>.Instance;
+		gameCamera = GameCamera.Instance;
 
 		sphere = Sphere.BoundingSphereForGameObject(gameObject);
 
@@ -142,7 +142,7 @@ public class GuiScrollBall : MasterBehaviour {
             if(pendingPan.PullPressed()) {
                 pans.Add(pendingPan);
                 pendingPan = CreatePanGesture();
-				SingleMasterBehaviour<GameCamera>.Instance.StopFollowing();
+				GameCamera.Instance.StopFollowing();
             }
 
             if(HasActivePan() && GetActivePan().PullIsPanning()) {
@@ -161,7 +161,7 @@ public class GuiScrollBall : MasterBehaviour {
                 // sound and the down-scroll multiplier apply only while the ball is still
                 // spinning.
                 if( rotationSpeed.sqrMagnitude > 0.0001f ) {
-                    moveSoundSource = Jellies.Audio.PlayLoop(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.MoveScrollBall, moveSoundSource);
+                    moveSoundSource = Jellies.Audio.PlayLoop(JelliesAudioHubGame.Instance.MoveScrollBall, moveSoundSource);
 
                     if(diff.y < 0) {
                         diff *= downScrollMultiplier;
@@ -184,7 +184,7 @@ public class GuiScrollBall : MasterBehaviour {
 				// the ball falls below the threshold, the flag clears so the sound is not
 				// restarted.
 				if(lastMoveWasManual && rotationSpeed.sqrMagnitude > 0.0001f) {
-					brakeSoundSource = Jellies.Audio.PlayLoop(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.BrakeScrollBall, brakeSoundSource);	
+					brakeSoundSource = Jellies.Audio.PlayLoop(JelliesAudioHubGame.Instance.BrakeScrollBall, brakeSoundSource);	
 				} else {
 					lastMoveWasManual = false;
 				}

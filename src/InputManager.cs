@@ -24,7 +24,7 @@ public class InputManager
 
 	PanTapGesture NewPan()
 	{
-		return new PanTapGesture(receiver, touch => SingleMasterBehaviour<GameCamera>.Instance.ScreenCordAsWorld(touch.Position), null);
+		return new PanTapGesture(receiver, touch => GameCamera.Instance.ScreenCordAsWorld(touch.Position), null);
 	}
 
 	public void AddObject(JObjectInput input)

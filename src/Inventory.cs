@@ -96,9 +96,9 @@ public class Inventory : MasterBehaviour {
             // Items picked by dragging play no select sound.
             if(!selectByDragging && differentItem) {
                 if(type != CompoundType.None) {
-                    Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.JellyWakeUp, 1, -1);
+                    Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.JellyWakeUp, 1, -1);
                 } else {
-                    Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.SelectItemInInventory, 1, -1);
+                    Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.SelectItemInInventory, 1, -1);
                 }
             }
 		} else {

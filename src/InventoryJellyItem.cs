@@ -79,13 +79,13 @@ public class InventoryJellyItem : InventoryItem
 			base.Pan = value;
 			JellyGroupController.Pan = value;
 			if(Pan != null) {
-				Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.PickUpJellyFromInventory, 1, -1);
+				Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.PickUpJellyFromInventory, 1, -1);
 			}
 		}
 	}
 
 	public override Vector3 PanOffsetFromPan(PanGesture pan) {
-		GameCamera gameCamera = SingleMasterBehaviour<GameCamera>.Instance;
+		GameCamera gameCamera = GameCamera.Instance;
 
 		Vector2 viewPositionWorld = JellyGroupController.Position;
 		// Divided by ZoomLevel to turn the GUI-space offset into game-world units.

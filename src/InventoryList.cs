@@ -31,7 +31,7 @@ public class InventoryList : MasterBehaviour
 
 	PanTapGesture NewPan()
 	{
-		return new PanTapGesture(receiver, touch => SingleMasterBehaviour<GameCamera>.Instance.ScreenCordAsWorld(touch.Position), null);
+		return new PanTapGesture(receiver, touch => GameCamera.Instance.ScreenCordAsWorld(touch.Position), null);
 	}
 
 	public override void Tick()

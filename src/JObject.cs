@@ -232,7 +232,7 @@ public class JObject : IColliderOwner
 			}
 
 			CurrentView.SetRootObject(this);
-			RootBehaviour<Jellies>.Instance.inputManager.AddObject(CurrentView.Input);
+			Jellies.Instance.inputManager.AddObject(CurrentView.Input);
 
 			// Objects still being dragged from the GUI get no create or load hook here.
 			if (!DraggedFromGui)
@@ -269,7 +269,7 @@ public class JObject : IColliderOwner
 		{
 			// Notify and unregister input while the view still exists, then destroy it.
 			CurrentView.OnDeleteObject();
-			RootBehaviour<Jellies>.Instance.inputManager.RemoveObject(CurrentView.Input);
+			Jellies.Instance.inputManager.RemoveObject(CurrentView.Input);
 
 			GameObject.DestroyObject(CurrentView.gameObject);
 			CurrentView = null;
@@ -285,7 +285,7 @@ public class JObject : IColliderOwner
 		
 		var pos = Center;
 		pos.z = -2f;
-		RootBehaviour<Jellies>.Instance.particles.FireEffect(ref RootBehaviour<Jellies>.Instance.particles.CreateObject, pos);
+		Jellies.Instance.particles.FireEffect(ref Jellies.Instance.particles.CreateObject, pos);
 	}
 	
 	public virtual void Explode()

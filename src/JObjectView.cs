@@ -136,7 +136,7 @@ public class JObjectView : MasterBehaviour
 
     public override void Setup()
     {
-        gameCamera = SingleMasterBehaviour<GameCamera>.Instance;
+        gameCamera = GameCamera.Instance;
     }
 
     public override void LateSetup()
@@ -156,7 +156,7 @@ public class JObjectView : MasterBehaviour
         // restored.
         StopAllCoroutines();
         transform.localScale = targetScale * Vector3.one;
-        Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.PickUpItemFromInventory);
+        Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.PickUpItemFromInventory);
         if (InGameCamera)
         {
             // The item leaves the realm while held and is added back only by
@@ -199,7 +199,7 @@ public class JObjectView : MasterBehaviour
                     // Camera pushing stays off until the finger first leaves the auto-pan margin.
                     // Picking an item up near the edge therefore doesn't scroll the camera at
                     // once.
-                    if (!CanPushCamera && InGameCamera && !SingleMasterBehaviour<GameCamera>.Instance.IsWithinAutoPanAreaWithMargin(Input.Pan.PullPanPositions()))
+                    if (!CanPushCamera && InGameCamera && !GameCamera.Instance.IsWithinAutoPanAreaWithMargin(Input.Pan.PullPanPositions()))
                     {
                         CanPushCamera = true;
                     }
@@ -220,7 +220,7 @@ public class JObjectView : MasterBehaviour
                     }
                     if (InGameCamera && CanPushCamera)
                     {
-                        SingleMasterBehaviour<GameCamera>.Instance.PushFor(Input.Pan.PullPanPositions());
+                        GameCamera.Instance.PushFor(Input.Pan.PullPanPositions());
                     }
                     moveTarget.z = MovingZ;
                     Vector2 position = rootObject.Collider.Position;
@@ -263,7 +263,7 @@ public class JObjectView : MasterBehaviour
             OnRelease = null;
             OnReleasedInWorld();
             StartCoroutine(MoveToTargetAnimation());
-            Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.PlaceObject);
+            Jellies.Audio.PlayEffect(JelliesAudioHubGame.Instance.PlaceObject);
         }
     }
 

@@ -62,7 +62,7 @@ public class Jellies : RootBehaviour<Jellies>
 		realm.CollisionSystem.Update();
 		inputManager.Tick();
 
-		Camera camera = SingleMasterBehaviour<GameCamera>.Instance.Camera;
+		Camera camera = GameCamera.Instance.Camera;
 		Vector2 bottomLeft = ScreenAlign.FrustumBottomLeft(camera);
 		Vector2 topRight = ScreenAlign.FrustumTopRight(camera);
 		realm.Section.Render(Rect.MinMaxRect(bottomLeft.x, bottomLeft.y, topRight.x, topRight.y));
@@ -80,7 +80,7 @@ public class Jellies : RootBehaviour<Jellies>
 		if (switching)
 			return;
 		switching = true;
-		SingleMasterBehaviour<GameCamera>.Instance.Follow(position);
+		GameCamera.Instance.Follow(position);
 		StartCoroutine(SwitchAfterDelay(onSwitched));
 	}
 

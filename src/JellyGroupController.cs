@@ -127,7 +127,7 @@ public class JellyGroupController : IColliderOwner
 			// The pan offset is in GUI units: in the GUI the grab point stays under the finger, over
 			// the world a GUI unit counts as a cell (the group's GUI size at scale 1).
 			Vector2 game = pan.PullPanPositions();
-			collider.Position = (inGameCamera ? game : SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(game)) + panOffset;
+			collider.Position = (inGameCamera ? game : GameCamera.Instance.PositionToGuiCamera(game)) + panOffset;
 		}
 		if (active)
 		{
@@ -167,7 +167,7 @@ public class JellyGroupController : IColliderOwner
 
 	Vector2 GamePosition
 	{
-		get { return inGameCamera ? Position : SingleMasterBehaviour<GameCamera>.Instance.PositionFromGuiCamera(Position); }
+		get { return inGameCamera ? Position : GameCamera.Instance.PositionFromGuiCamera(Position); }
 	}
 
 	/// <summary>

@@ -39,7 +39,7 @@ public class JobTests
 		GameFixture.StartGame();
 		GuiScrollBall ball = Jellies.GuiManager.Toolbar.ScrollBall;
 		Camera gui = Jellies.GuiManager.Camera;
-		Transform camera = SingleMasterBehaviour<GameCamera>.Instance.Camera.transform;
+		Transform camera = GameCamera.Instance.Camera.transform;
 		Vector3 cameraStart = camera.position;
 		Vector3 start = ball.transform.position;
 		ObjectTests.Touch(gui, start, TouchPhase.Began);
@@ -70,7 +70,7 @@ public class JobTests
 		InventoryJellyItem item = toolbar.Inventory.GetComponentsInChildren<InventoryJellyItem>()[0];
 		Vector3 from = item.transform.position;
 		// The finger in the lower-left quarter of cell (10, 8).
-		Vector3 to = SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(new Vector2(10.25f, 8.25f));
+		Vector3 to = GameCamera.Instance.PositionToGuiCamera(new Vector2(10.25f, 8.25f));
 		ObjectTests.Touch(gui, from, TouchPhase.Began);
 		for (int i = 1; i <= 10; i++) {
 			ObjectTests.Touch(gui, Vector3.Lerp(from, to, i / 10f), TouchPhase.Moved);
@@ -120,7 +120,7 @@ public class JobTests
 	{
 		GameFixture.StartGame();
 		CoffeePotObject pot = (CoffeePotObject)ObjectTests.Place(JObjectType.CoffeePot, 12, 10).CurrentView;
-		Camera camera = SingleMasterBehaviour<GameCamera>.Instance.Camera;
+		Camera camera = GameCamera.Instance.Camera;
 		ObjectTests.Touch(camera, pot.rootObject.Center, TouchPhase.Began);
 		ObjectTests.Touch(camera, pot.rootObject.Center, TouchPhase.Ended);
 		Input.SetTouches();

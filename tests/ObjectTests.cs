@@ -30,7 +30,7 @@ public class ObjectTests
 
 	static void Tap(Vector3 world)
 	{
-		Tap(SingleMasterBehaviour<GameCamera>.Instance.Camera, world);
+		Tap(GameCamera.Instance.Camera, world);
 	}
 
 	static void Tap(Camera camera, Vector3 world)
@@ -195,7 +195,7 @@ public class ObjectTests
 	{
 		GameFixture.StartGame();
 		JObject clock = Place(JObjectType.Clock, 15, 9);
-		Camera camera = SingleMasterBehaviour<GameCamera>.Instance.Camera;
+		Camera camera = GameCamera.Instance.Camera;
 		Vector2 start = camera.WorldToScreenPoint(clock.Center);
 		Vector2 below = new Vector2(start.x, -5000f);
 
