@@ -25,18 +25,18 @@ public class TouchTests
 	public void NewTouchGoesToHighestPriorityReceiverThatAccepts()
 	{
 		StartLoader();
-		PanGesture world = Pan(new TouchReceiver(TouchPriority.World, t => true, true));
+		PanGesture earlierWorld = Pan(new TouchReceiver(TouchPriority.World, t => true, true));
 		PanGesture gui = Pan(new TouchReceiver(TouchPriority.GUI, t => t.Position.x < 100f, true));
-		PanGesture world2 = Pan(new TouchReceiver(TouchPriority.World, t => true, true));
+		PanGesture laterWorld = Pan(new TouchReceiver(TouchPriority.World, t => true, true));
 
 		Touch(0, 50f, TouchPhase.Began);
 		Assert.True(gui.PullPressed());
-		Assert.False(world.PullPressed() || world2.PullPressed());
+		Assert.False(earlierWorld.PullPressed() || laterWorld.PullPressed());
 
 		// The GUI refuses: of the equal world receivers the latest registered gets it.
 		Touch(1, 500f, TouchPhase.Began);
-		Assert.True(world2.PullPressed());
-		Assert.False(world.PullPressed());
+		Assert.True(laterWorld.PullPressed());
+		Assert.False(earlierWorld.PullPressed());
 	}
 
 	[Fact]

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>One short test a job, through the started program, for the jobs no area test covers.</summary>
-public class JobTests
+/// <summary>One short test for each feature that no area test covers.</summary>
+public class FeatureTests
 {
 	[Fact]
 	public void LoadingSwitchesToGameInsideTheHiddenWindowAndKeepsTheLoader()
@@ -80,18 +80,18 @@ public class JobTests
 		Input.SetTouches();
 		PlayerLoop.RunFrames(30);
 
-		Matrix filled = Matrix.Of(Jellies.CurrentWorld.CurrentRealm.Section.Matrix);
+		FilledCells filled = FilledCells.Of(Jellies.CurrentWorld.CurrentRealm.Section.Matrix);
 		Assert.Single(filled.Cells);
 		Assert.Equal(new Vector2(10f, 8f), filled.Cells[0]);
 		Assert.Equal(item.GetCompoundType(), Jellies.JellyManager.JellyAtPosition(filled.Cells[0]).CompoundType);
 	}
 
-	class Matrix
+	class FilledCells
 	{
 		public Vector2[] Cells;
-		public static Matrix Of(JellyMatrix matrix)
+		public static FilledCells Of(JellyMatrix matrix)
 		{
-			return new Matrix { Cells = Enumerable.Range(0, matrix.Size.X * matrix.Size.Y).Where(i => !matrix.IsEmpty(i)).Select(i => new Vector2(i % matrix.Size.X, i / matrix.Size.X)).ToArray() };
+			return new FilledCells { Cells = Enumerable.Range(0, matrix.Size.X * matrix.Size.Y).Where(i => !matrix.IsEmpty(i)).Select(i => new Vector2(i % matrix.Size.X, i / matrix.Size.X)).ToArray() };
 		}
 	}
 
