@@ -23,7 +23,7 @@ static class Program
 		while(SceneManager.ActiveSceneName != "Game" && frames++ < 1200) {
 			PlayerLoop.RunFrame();
 		}
-		// One more frame starts the Game scene's objects.
+		// One more frame of the Game scene before the first report.
 		Frame();
 		Report("start");
 
