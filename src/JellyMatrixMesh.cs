@@ -159,33 +159,33 @@ public class JellyMatrixMesh
 
         private void CombineListToMesh()
         {
-            CombineInstance[] combine2 = new CombineInstance[MeshList.Count];
+            CombineInstance[] combine = new CombineInstance[MeshList.Count];
 
             int j = 0;
-            var count = MeshList.First;
-            while (count != null)
+            var instance = MeshList.First;
+            while (instance != null)
             {
                 // Next is read before the instance goes back to the pool, since the pool may reuse
                 // its link.
-                var temp = count.Next;
+                var next = instance.Next;
 
-                combine2[j] = new CombineInstance();
-                combine2[j].mesh = count.Mesh.Mesh;
+                combine[j] = new CombineInstance();
+                combine[j].mesh = instance.Mesh.Mesh;
                 // Only the translation entries are overwritten, so rotation and scale stay
                 // identity. Matrix4x4 is a struct, so the assignment below copies the current
                 // values into this instance.
-                _tempTrans.m03 = count.pos.x;
-                _tempTrans.m13 = count.pos.y;
-                combine2[j].transform = _tempTrans;
+                _tempTrans.m03 = instance.pos.x;
+                _tempTrans.m13 = instance.pos.y;
+                combine[j].transform = _tempTrans;
 
-                Jellies.ObjectPool.MeshHolderInstancePool.ReleaseReusable(count);
-                count.Mesh.Return();
+                Jellies.ObjectPool.MeshHolderInstancePool.ReleaseReusable(instance);
+                instance.Mesh.Return();
 
-                count = temp;
+                instance = next;
                 ++j;
             }
 
-            CombinedMesh.CombineMeshes(combine2);
+            CombinedMesh.CombineMeshes(combine);
         }
 
         public void Render(Vector2 position, float z, Vector3 scale, int layer, bool useStencil)
@@ -446,55 +446,55 @@ public class JellyMatrixMesh
 
         public static void CombineListToTopgrowthMesh(JellyCombineInstanceList<Mesh> list, Mesh mesh)
         {
-            CombineInstance[] combine2 = new CombineInstance[list.Count];
+            CombineInstance[] combine = new CombineInstance[list.Count];
 
             int j = 0;
-            var count = list.First;
-            while (count != null)
+            var instance = list.First;
+            while (instance != null)
             {
-                var temp = count.Next;
+                var next = instance.Next;
 
-                combine2[j] = new CombineInstance();
-                combine2[j].mesh = count.Mesh;
+                combine[j] = new CombineInstance();
+                combine[j].mesh = instance.Mesh;
                 // Places the decoration at the top centre of the cell, matching the offset used
                 // when a tile draws its own decoration.
-                _tempTrans.m03 = count.pos.x + 0.5f;
-                _tempTrans.m13 = count.pos.y + 1f;
-                combine2[j].transform = _tempTrans;
+                _tempTrans.m03 = instance.pos.x + 0.5f;
+                _tempTrans.m13 = instance.pos.y + 1f;
+                combine[j].transform = _tempTrans;
 
-                Jellies.ObjectPool.MeshInstancePool.ReleaseReusable(count);
+                Jellies.ObjectPool.MeshInstancePool.ReleaseReusable(instance);
 
-                count = temp;
+                instance = next;
                 ++j;
             }
 
-            mesh.CombineMeshes(combine2);
+            mesh.CombineMeshes(combine);
         }
 
         public static void CombineListToMesh(JellyCombineInstanceList<JellyMeshHolder> list, Mesh mesh)
         {
-            CombineInstance[] combine2 = new CombineInstance[list.Count];
+            CombineInstance[] combine = new CombineInstance[list.Count];
 
             int j = 0;
-            var count = list.First;
-            while (count != null)
+            var instance = list.First;
+            while (instance != null)
             {
-                var temp = count.Next;
+                var next = instance.Next;
 
-                combine2[j] = new CombineInstance();
-                combine2[j].mesh = count.Mesh.Mesh;
-                _tempTrans.m03 = count.pos.x;
-                _tempTrans.m13 = count.pos.y;
-                combine2[j].transform = _tempTrans;
+                combine[j] = new CombineInstance();
+                combine[j].mesh = instance.Mesh.Mesh;
+                _tempTrans.m03 = instance.pos.x;
+                _tempTrans.m13 = instance.pos.y;
+                combine[j].transform = _tempTrans;
 
-                Jellies.ObjectPool.MeshHolderInstancePool.ReleaseReusable(count);
-                count.Mesh.Return();
+                Jellies.ObjectPool.MeshHolderInstancePool.ReleaseReusable(instance);
+                instance.Mesh.Return();
 
-                count = temp;
+                instance = next;
                 ++j;
             }
 
-            mesh.CombineMeshes(combine2);
+            mesh.CombineMeshes(combine);
         }
 
         public bool ValidateFullQuad(JellyMatrix matrix)
