@@ -159,33 +159,7 @@ public class JellyMatrixMesh
 
         private void CombineListToMesh()
         {
-            CombineInstance[] combine = new CombineInstance[MeshList.Count];
-
-            int j = 0;
-            var instance = MeshList.First;
-            while (instance != null)
-            {
-                // Next is read before the instance goes back to the pool, since the pool may reuse
-                // its link.
-                var next = instance.Next;
-
-                combine[j] = new CombineInstance();
-                combine[j].mesh = instance.Mesh.Mesh;
-                // Only the translation entries are overwritten, so rotation and scale stay
-                // identity. Matrix4x4 is a struct, so the assignment below copies the current
-                // values into this instance.
-                _tempTrans.m03 = instance.pos.x;
-                _tempTrans.m13 = instance.pos.y;
-                combine[j].transform = _tempTrans;
-
-                Jellies.ObjectPool.MeshHolderInstancePool.ReleaseReusable(instance);
-                instance.Mesh.Return();
-
-                instance = next;
-                ++j;
-            }
-
-            CombinedMesh.CombineMeshes(combine);
+            Node.CombineListToMesh(MeshList, CombinedMesh);
         }
 
         public void Render(Vector2 position, float z, Vector3 scale, int layer, bool useStencil)
@@ -479,10 +453,15 @@ public class JellyMatrixMesh
             var instance = list.First;
             while (instance != null)
             {
+                // Next is read before the instance goes back to the pool, since the pool may reuse
+                // its link.
                 var next = instance.Next;
 
                 combine[j] = new CombineInstance();
                 combine[j].mesh = instance.Mesh.Mesh;
+                // Only the translation entries are overwritten, so rotation and scale stay
+                // identity. Matrix4x4 is a struct, so the assignment below copies the current
+                // values into this instance.
                 _tempTrans.m03 = instance.pos.x;
                 _tempTrans.m13 = instance.pos.y;
                 combine[j].transform = _tempTrans;
