@@ -223,11 +223,9 @@ public class JObjectView : MasterBehaviour
                         GameCamera.Instance.PushFor(Input.Pan.PullPanPositions());
                     }
                     moveTarget.z = MovingZ;
-                    Vector2 position = rootObject.Collider.Position;
                     // The factor deltaTime*10 closes about a sixth of the remaining gap per frame
                     // at 60 fps.
-                    position = Vector3.Lerp(position, moveTarget, Time.deltaTime * 10f);
-                    rootObject.Collider.Position = position;
+                    rootObject.Collider.Position = Vector3.Lerp(rootObject.Collider.Position, moveTarget, Time.deltaTime * 10f);
                 }
             }
             else
